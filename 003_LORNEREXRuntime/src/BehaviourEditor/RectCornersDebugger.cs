@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace LORNEREX.Runtime.BehaviourEditor
+{
+    public class RectCornersDebugger : MonoBehaviour { }
+}

@@ -1,0 +1,13 @@
+using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
+using LORNEREX.Runtime.Infrastructure.Services.EventBusService;
+
+namespace LORNEREX.Runtime.StateMachine.GlobalEvents
+{
+    /// <summary>
+    /// Raised through the global event bus when a player unit activates an ability.
+    /// </summary>
+    public interface IPlayerActivateAbility : ISubscriber
+    {
+        void OnAbilityActivated(PlayerUnit playerUnit);
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace LORNEREX.Runtime
+{
+   public class UnitHealEffectMarker : MonoBehaviour
+   {
+      void Start()
+      {
+      }
+
+
+      void Update()
+      {
+      }
+   }
+}
