@@ -37,7 +37,7 @@ namespace LORNEREX.Runtime
             {
                 // A malformed or unreadable file is only logged, so startup continues and the
                 // command-line flag still applies.
-                Debug.LogException(ex);
+                UnityEngine.Debug.LogException(ex);
             }
             
             //get clear flag from command line
@@ -57,7 +57,7 @@ namespace LORNEREX.Runtime
         private static void ClearPlayer()
         {
             PlayerPrefs.DeleteAll();
-            Debug.Log("Clearing player on fresh start");
+            UnityEngine.Debug.Log("Clearing player on fresh start");
         }
         
         [System.Serializable]

@@ -1,4 +1,4 @@
-using BRAMENEX.DataService;
+using CR.DataService;
 using UnityEngine.Device;
 using Zenject;
 

@@ -25,16 +25,29 @@ namespace BRAMENEX.LogService
             InitializationLogPrefix = "<color=" + initializationColor + ">";
         }
     
+        /// <summary>
+        /// Test events get the test layout, Error and above go out as console errors, Warn and above
+        /// as warnings, the rest as plain logs.
+        /// </summary>
         public void Append<TMessage>(LogEvent @event, TMessage message)
         {
+            if (@event.Level == LogLevel.Test) Debug.Log(PrintedTestLog(@event, message));
+            else if (@event.Level >= LogLevel.Error) Debug.LogError(PrintedErrorLog(@event, message));
+            else if (@event.Level >= LogLevel.Warn) Debug.LogWarning(PrintedWarnLog(@event, message));
+            else Debug.Log(PrintedLog(@event, message));
         }
 
         public void Append(Type callerType, LogEvent @event, object message)
         {
+            if (@event.Level == LogLevel.Test) Debug.Log(PrintedTestLog(@event, message, callerType));
+            else if (@event.Level >= LogLevel.Error) Debug.LogError(PrintedErrorLog(@event, message, callerType));
+            else if (@event.Level >= LogLevel.Warn) Debug.LogWarning(PrintedWarnLog(@event, message, callerType));
+            else Debug.Log(PrintedLog(@event, message, callerType));
         }
 
         public void Append<TMessage, TSource>(LogEvent @event, TMessage message, TSource source)
         {
+            Append(@event, message);
         }
 
         /// <summary>
@@ -66,6 +79,7 @@ namespace BRAMENEX.LogService
 
         public void Append(Type callerType, LogEvent @event, object message, object source)
         {
+            Append(callerType, @event, message);
         }
 
         /// <summary>

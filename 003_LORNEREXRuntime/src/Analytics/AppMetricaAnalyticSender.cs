@@ -3,6 +3,8 @@ using UnityEngine;
 
 namespace LORNEREX.Runtime.Analytics
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Forwards events to AppMetrica and writes console logs only when logging was enabled in
     /// Initialize.

@@ -3,6 +3,8 @@ using UnityEngine;
 
 namespace LORNEREX.Runtime.Analytics
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Logs every event to the Unity console whatever log flag it was given.
     /// </summary>

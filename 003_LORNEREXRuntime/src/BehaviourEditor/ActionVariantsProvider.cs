@@ -8,9 +8,12 @@ using LORNEREX.Runtime.StateMachine.ModuleSystem;
 using LORNEREX.Runtime.TranslatorService;
 using BRAMENEX.IconsService;
 using UnityEngine;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Caches which events, commands and variables a unit's modules offer, keyed by module name,
     /// for the editor's pickers.

@@ -1,8 +1,6 @@
 using System;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
-using LORNEREX.Runtime.LogManagers;
-using LORNEREX.Runtime.Robots;
 using LORNEREX.Runtime.StateMachine.Data;
 using UnityEngine;
 

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 namespace LORNEREX.Runtime.BehaviourEditor
 {
     using Zenject;
-    using CommandSignalSystem;
+    using static LORNEREX.Runtime.BehaviourEditor.CommandSignalSystem;
     
     /// <summary>
     /// Handles selecting commands in the behaviour editor and reordering them by drag within their

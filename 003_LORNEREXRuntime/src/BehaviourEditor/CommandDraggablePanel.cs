@@ -4,7 +4,7 @@ using Lean.Touch;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {
-    using CommandSignalSystem;
+    using static LORNEREX.Runtime.BehaviourEditor.CommandSignalSystem;
     
     /// <summary>
     /// Input surface of a command view; forwards pointer events to the shared command events.

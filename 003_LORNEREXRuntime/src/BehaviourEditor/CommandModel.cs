@@ -1,3 +1,4 @@
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 namespace LORNEREX.Runtime.BehaviourEditor
 {
     using StateMachine.HSM.Utilities;

@@ -13,6 +13,7 @@ using RuntimeNodeEditor;
 using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {

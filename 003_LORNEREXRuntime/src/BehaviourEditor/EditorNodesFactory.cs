@@ -6,6 +6,7 @@ using RuntimeNodeEditor;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Zenject;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {

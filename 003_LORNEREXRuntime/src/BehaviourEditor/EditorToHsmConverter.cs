@@ -4,6 +4,7 @@ using LORNEREX.Runtime.StateMachine.Data;
 using LORNEREX.Runtime.StateMachine.FsmConvertor;
 using LORNEREX.Runtime.StateMachine.HSM.Utilities;
 using UnityEngine;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {

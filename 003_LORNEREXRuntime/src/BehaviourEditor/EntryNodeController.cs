@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LORNEREX.Runtime.StateMachine.HSM.Utilities;
 using RuntimeNodeEditor;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {

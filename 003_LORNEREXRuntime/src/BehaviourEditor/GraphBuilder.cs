@@ -6,6 +6,7 @@ using LORNEREX.Runtime.StateMachine.FsmConvertor;
 using LORNEREX.Runtime.StateMachine.HSM.Utilities;
 using BRAMENEX.LogService;
 using UnityEngine;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {

@@ -3,6 +3,7 @@ using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
 using LORNEREX.Runtime.StateMachine.HSM.Utilities;
 using LORNEREX.Runtime.StateMachine.ModuleSystem;
 using UnityEngine;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {

@@ -1,5 +1,6 @@
 using LORNEREX.Runtime.StateMachine.HSM.Utilities;
 using UnityEngine;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {

@@ -5,6 +5,7 @@ using LORNEREX.Runtime.TranslatorService;
 using BRAMENEX.IconsService;
 using CR.PoolService;
 using UnityEngine;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {

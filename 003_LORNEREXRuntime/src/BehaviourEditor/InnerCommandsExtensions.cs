@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using LORNEREX.Runtime.StateMachine.HSM.Utilities;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using LORNEREX.Runtime.BehaviourEditor.GeneratedIconsContext;
 using LORNEREX.Runtime.Extensions;
 using LORNEREX.Runtime.Music.Services;
 using LORNEREX.Runtime.Sounds;
@@ -15,6 +14,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {

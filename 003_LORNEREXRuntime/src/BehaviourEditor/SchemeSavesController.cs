@@ -7,8 +7,6 @@ using LORNEREX.Runtime.GameResults;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
 using LORNEREX.Runtime.Infrastructure.BackendServer;
-using LORNEREX.Runtime.Infrastructure.BackendServer.DTO;
-using LORNEREX.Runtime.Infrastructure.BackendServer.DTO.ArrayRequests;
 using LORNEREX.Runtime.StateMachine.Data;
 using LORNEREX.Runtime.StateMachine.FsmConvertor;
 using BRAMENEX.DateTimeService;

@@ -20,6 +20,8 @@ using Zenject;
 
 namespace LORNEREX.Runtime.BehaviourEditor
 {
+    using Debug = UnityEngine.Debug;
+
     public sealed class WindowBehaviourEditor : Window
     {
         [SerializeField]

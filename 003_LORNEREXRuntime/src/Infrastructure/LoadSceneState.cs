@@ -1,5 +1,4 @@
 using System;
-using LORNEREX.Runtime.Services.UI;
 using LORNEREX.Runtime.UI.Screens;
 using BRAMENEX.GameStateMachineService;
 using BRAMENEX.SceneLoaderService;

@@ -17,6 +17,8 @@ using Object = UnityEngine.Object;
 
 namespace LORNEREX.Runtime.Meta
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Keeps bear profiles (abilities, tools, gender, level) in local save data; experience and
     /// level come from the backend.

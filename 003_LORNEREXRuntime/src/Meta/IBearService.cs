@@ -4,7 +4,6 @@ using System.Threading;
 using LORNEREX.Runtime.Infrastructure.BackendServer.Models;
 using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Gameplay.Saves;
-using LORNEREX.Runtime.Infrastructure.PlayerPrefs;
 using LORNEREX.Runtime.Gameplay.Services;
 using Cysharp.Threading.Tasks;
 

@@ -4,7 +4,6 @@ using LORNEREX.Runtime.Gameplay.Data;
 using LORNEREX.Runtime.Gameplay.Services;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
 using LORNEREX.Runtime.Infrastructure.DataService;
-using LORNEREX.Runtime.Infrastructure.Services.DataService;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 

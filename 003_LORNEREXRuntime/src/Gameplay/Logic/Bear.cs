@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LORNEREX.Runtime.Infrastructure.Services;
-using LORNEREX.Runtime.Navigation;
 
 namespace LORNEREX.Runtime.Gameplay.Logic
 {

@@ -1,8 +1,5 @@
 using LORNEREX.Runtime.Extensions;
-using LORNEREX.Runtime.Factories.Common;
 using LORNEREX.Runtime.Gameplay.Factories;
-using LORNEREX.Runtime.Gameplay.Logic.Battlefield.Cell;
-using LORNEREX.Runtime.Gameplay.Logic.Proficiency;
 using LORNEREX.Runtime.Gameplay.Saves;
 using LORNEREX.Runtime.Gameplay.Services;
 using LORNEREX.Runtime.UI.Elements;

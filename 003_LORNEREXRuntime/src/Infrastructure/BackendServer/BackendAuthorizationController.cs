@@ -22,6 +22,8 @@ using Object = UnityEngine.Object;
 
 namespace LORNEREX.Runtime.Infrastructure.BackendServer
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Holds the backend identity: player id, secret and token. Id and secret are also kept in
     /// PlayerPrefsStorage, so they survive when the saved backend section is cleared.

@@ -28,6 +28,8 @@ using Logger = BRAMENEX.LogService.Logger;
 
 namespace LORNEREX.Runtime.Infrastructure.BackendServer
 {
+    using Debug = UnityEngine.Debug;
+
     public sealed class BackendRequestsWrapper : IBackendRequestsWrapper
     {
         #region Constants

@@ -7,6 +7,8 @@ using UnityEngine;
 
 namespace LORNEREX.Runtime.Infrastructure.DataService
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Backend save sync. Loading and saving only log a warning, and _isLoaded is never set, so
     /// IsCanSave always returns false.

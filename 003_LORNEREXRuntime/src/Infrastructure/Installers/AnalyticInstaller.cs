@@ -5,6 +5,8 @@ using Zenject;
 
 namespace LORNEREX.Runtime.Infrastructure.Installers
 {
+    using Debug = UnityEngine.Debug;
+
     public class AnalyticInstaller : MonoInstaller
     {
         [SerializeField] private AnalyticsSettings _analyticsSettings;

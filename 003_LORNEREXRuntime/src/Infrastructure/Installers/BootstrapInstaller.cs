@@ -3,12 +3,10 @@ using LORNEREX.Runtime.Core.CodeBase.Runtime.Traditions;
 using LORNEREX.Runtime.Core.CodeBase.Runtime.Tools;
 using LORNEREX.Runtime.Data.Experience;
 using LORNEREX.Runtime.Data.GameSpeed;
-using LORNEREX.Runtime.Data.State;
 using LORNEREX.Runtime.GameResults;
 using LORNEREX.Runtime.Infrastructure.DataService;
 using LORNEREX.Runtime.Infrastructure.Services;
 using LORNEREX.Runtime.Infrastructure.Services.EventBusService;
-using LORNEREX.Runtime.Infrastructure.Services.Input;
 using CR.DataService;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Player;
 using LORNEREX.Runtime.Gameplay.Saves;
@@ -26,6 +24,8 @@ using Zenject;
 
 namespace LORNEREX.Runtime.Infrastructure.Installers
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Project-level Zenject installer: binds the services that live for the whole app session and
     /// applies global runtime settings before any of them are resolved.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LORNEREX.Runtime.Gameplay.Data;
 using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.Configs;
 using LORNEREX.Runtime.Gameplay.Logic.WaveSystem;

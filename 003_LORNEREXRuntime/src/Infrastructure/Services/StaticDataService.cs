@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using LORNEREX.Runtime.Data.PlayerSupport;
+using LORNEREX.Runtime.Gameplay.Data;
 using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.Configs;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;

@@ -1,5 +1,4 @@
 using System;
-using LORNEREX.Runtime.Infrastructure.PlayerPrefs;
 
 namespace LORNEREX.Runtime.Music.Mixers
 {

@@ -5,7 +5,6 @@ using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
 using LORNEREX.Runtime.Infrastructure.Services.EventBusService;
 using LORNEREX.Runtime.StateMachine.Data;
 using LORNEREX.Runtime.StateMachine.ModuleSystem;
-using LORNEREX.Runtime.StateMachine.ModuleSystem.CommandSystem;
 using LORNEREX.Runtime.StateMachine.ModuleSystem.Weapon;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using LORNEREX.Runtime.StateMachine.Data;
-using LORNEREX.Runtime.StateMachine.Data.Node;
 using Newtonsoft.Json.Linq;
 
 namespace LORNEREX.Runtime.StateMachine.FsmConvertor

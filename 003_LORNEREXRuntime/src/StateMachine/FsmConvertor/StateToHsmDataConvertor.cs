@@ -4,6 +4,7 @@ using System.Linq;
 using LORNEREX.Runtime.StateMachine.Data;
 using LORNEREX.Runtime.StateMachine.HSM;
 using LORNEREX.Runtime.StateMachine.HSM.Utilities;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.StateMachine.FsmConvertor
 {

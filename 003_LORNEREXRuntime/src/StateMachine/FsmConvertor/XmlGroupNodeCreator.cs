@@ -1,6 +1,7 @@
 using System.Xml.Linq;
 using LORNEREX.Runtime.StateMachine.Data;
 using LORNEREX.Runtime.StateMachine.HSM.Utilities;
+using ParseHelper = LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper;
 
 namespace LORNEREX.Runtime.StateMachine.FsmConvertor
 {

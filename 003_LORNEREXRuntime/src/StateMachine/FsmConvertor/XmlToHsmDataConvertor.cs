@@ -4,8 +4,6 @@ using System.Xml.Linq;
 using LORNEREX.Runtime.StateMachine.Data;
 using LORNEREX.Runtime.StateMachine.HSM.Utilities;
 using LORNEREX.Runtime.StateMachine.ModuleSystem;
-using LORNEREX.Runtime.StateMachine.ModuleSystem.CommandSystem;
-using LORNEREX.Runtime.StateMachine.ModuleSystem.CommandSystem.Input;
 using UnityEngine;
 
 namespace LORNEREX.Runtime.StateMachine.FsmConvertor

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LORNEREX.Runtime.StateMachine.Enums;
 using UnityEngine;
 using LORNEREX.Runtime.StateMachine.Unit;
 

@@ -16,6 +16,8 @@ using Zenject;
 
 namespace LORNEREX.Runtime.StateMachine.Unit
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Runs a unit's behaviour state machine and its modules, exposing variables and unit lists to
     /// the states.

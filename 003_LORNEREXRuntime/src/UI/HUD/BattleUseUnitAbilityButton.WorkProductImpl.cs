@@ -1,7 +1,6 @@
 using LORNEREX.Runtime.BehaviourEditor;
 using LORNEREX.Runtime.Extensions;
 using LORNEREX.Runtime.Music.Services;
-using LORNEREX.Runtime.Settings.Service;
 using LORNEREX.Runtime.Sounds;
 using LORNEREX.Runtime.UI.Elements;
 using BRAMENEX.IconsService;

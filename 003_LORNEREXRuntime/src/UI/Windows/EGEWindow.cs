@@ -6,7 +6,6 @@ using LORNEREX.Runtime.UI.Panels.MainMenu;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
-using ILogger = BRAMENEX.LogService.ILogger;
 
 namespace LORNEREX.Runtime.UI.Windows
 {

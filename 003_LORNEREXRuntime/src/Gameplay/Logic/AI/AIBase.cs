@@ -9,6 +9,8 @@ using Zenject;
 
 namespace LORNEREX.Runtime.Gameplay.Logic.AI
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Shared targeting for enemies. It finds player units in sight or straight ahead, locks onto
     /// one, and returns to the base route when that unit dies.

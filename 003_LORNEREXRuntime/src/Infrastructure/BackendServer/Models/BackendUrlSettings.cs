@@ -2,6 +2,8 @@ using UnityEngine;
 
 namespace LORNEREX.Runtime.Infrastructure.BackendServer.Models
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Base URLs are set in the inspector; endpoint paths are appended to them, so paths must start
     /// with a slash and bases must not end with one.

@@ -10,6 +10,8 @@ using UnityEngine.Video;
 
 namespace LORNEREX.Runtime.UI.Windows.MainMenu
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Заставка перед главным меню. Окно показывает ролик на весь экран:
     /// <list type="bullet">

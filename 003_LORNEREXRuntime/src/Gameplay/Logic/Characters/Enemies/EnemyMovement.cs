@@ -9,6 +9,8 @@ using Zenject;
 
 namespace LORNEREX.Runtime.Gameplay.Logic.Characters.Enemies
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Drives an enemy toward the player base, then to the nearest base entrance, then straight
     /// back along -Z until it is removed.

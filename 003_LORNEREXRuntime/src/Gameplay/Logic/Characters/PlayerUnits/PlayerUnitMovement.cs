@@ -1,6 +1,5 @@
 using LORNEREX.Runtime.StateMachine.ModuleSystem;
 using BRAMENEX.TimerService;
-using CR.Utilities.Extensions;
 using UnityEngine;
 using Zenject;
 

@@ -1,5 +1,4 @@
 using LORNEREX.Runtime.StateMachine.ModuleSystem;
-using CR.Utilities.Extensions;
 using UnityEngine;
 
 namespace LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits

@@ -1,4 +1,3 @@
-using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Level;
 using UnityEngine;
 using Zenject;
 

@@ -1,4 +1,3 @@
-using LORNEREX.Runtime.Gameplay.Logic.Characters.Base;
 
 namespace LORNEREX.Runtime.Gameplay.Logic.TowerDefence.RatingSystem
 {

@@ -4,6 +4,8 @@ using UnityEngine;
 
 namespace LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper
 {
+    using Debug = UnityEngine.Debug;
+
     /// <summary>
     /// Equality and hashing use Module, Command and Parameters only, while ordering uses Index
     /// alone, so two equal commands can sort differently.

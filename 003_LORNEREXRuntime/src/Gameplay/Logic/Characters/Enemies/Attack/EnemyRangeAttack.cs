@@ -10,6 +10,8 @@ using Zenject;
 
 namespace LORNEREX.Runtime.Gameplay.Logic.Characters.Enemies.Attack
 {
+    using Debug = UnityEngine.Debug;
+
     public class EnemyRangeAttack : EnemyDistanceAttack
     {
         [SerializeField] private Transform[] _targetPositions;
