@@ -96,7 +96,7 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
             var berlogaGames = await GetGamesListAsync(token);
             IEnumerable<string> packageNames = berlogaGames is { Count: > 0 }
                 ? berlogaGames.Select(info => info.PackageName)
-                : _applicationData.BerlogaAppsPackageNames;
+                : _applicationData.VelrevanAppsPackageNames;
 
             CommonStorageController.Initialize(packageNames);
         }

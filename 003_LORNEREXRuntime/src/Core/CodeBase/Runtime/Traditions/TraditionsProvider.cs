@@ -48,7 +48,7 @@ namespace LORNEREX.Runtime.Core.CodeBase.Runtime.Traditions
             
             // This token is never cancelled, so the request runs until the wrapper finishes it.
             var tokenSource = new System.Threading.CancellationTokenSource();
-            List<BearTraditionModel> traditions = await _requests.GetTraditionsListAsync(tokenSource.Token, ignoreViewModel: false);
+            List<BearTraditionModel> traditions = await _requests.GetTraditionsListAsync(tokenSource.Token, force: false);
             // A null or empty server reply counts as a failure and triggers the fallbacks.
             if (LinqExtensions.IsNullOrEmpty(traditions))
             {
