@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
+    public class TMP_Dropdown : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable]
         public class OptionData
@@ -24,13 +24,6 @@ namespace TMPro
             public Color color { get; set; } = Color.white;
         }
 
-        [Serializable]
-        public class OptionDataList
-        {
-            public OptionDataList() { options = new List<OptionData>(); }
-            public List<OptionData> options { get; set; }
-        }
-
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
         private List<OptionData> m_Options = new List<OptionData>();
@@ -40,9 +33,6 @@ namespace TMPro
         public TMP_Text captionText { get; set; }
         public Image captionImage { get; set; }
         public Graphic placeholder { get; set; }
-        public TMP_Text itemText { get; set; }
-        public Image itemImage { get; set; }
-        public float alphaFadeSpeed { get; set; } = 0.15f;
 
         /// <summary>True between Show() (or a click) and Hide().</summary>
         public bool IsExpanded { get; private set; }
@@ -107,6 +97,5 @@ namespace TMPro
 
         public virtual void OnPointerClick(PointerEventData eventData) => Show();
         public virtual void OnSubmit(BaseEventData eventData) => Show();
-        public virtual void OnCancel(BaseEventData eventData) => Hide();
     }
 }

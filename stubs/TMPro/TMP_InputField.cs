@@ -52,14 +52,7 @@ namespace TMPro
         public OnValidateInput onValidateInput { get; set; }
         public bool readOnly { get; set; }
         public bool richText { get; set; } = true;
-        public bool onFocusSelectAll { get; set; } = true;
-        public bool resetOnDeActivation { get; set; } = true;
-        public bool restoreOriginalTextOnEscape { get; set; } = true;
         public char asteriskChar { get; set; } = '*';
-        public float caretBlinkRate { get; set; } = 0.85f;
-        public int caretWidth { get; set; } = 1;
-        public float pointSize { get; set; } = 36f;
-        public TMP_FontAsset fontAsset { get; set; }
         public bool isFocused { get; private set; }
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
@@ -84,10 +77,6 @@ namespace TMPro
         /// <summary>Caret index in the string, kept within 0..text.Length.</summary>
         public int stringPosition { get => m_StringPosition; set => m_StringPosition = Mathf.Clamp(value, 0, m_Text.Length); }
         public int caretPosition { get => stringPosition; set => stringPosition = value; }
-        public int selectionStringAnchorPosition { get => stringPosition; set => stringPosition = value; }
-        public int selectionStringFocusPosition { get => stringPosition; set => stringPosition = value; }
-        public void MoveTextEnd(bool shift) => stringPosition = m_Text.Length;
-        public void MoveTextStart(bool shift) => stringPosition = 0;
 
         public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = Math.Max(0, value); }
         public bool multiLine => m_LineType != LineType.SingleLine;

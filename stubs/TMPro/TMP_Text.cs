@@ -63,21 +63,6 @@ namespace TMPro
         }
 
         public void SetText(string sourceText, bool syncTextInputBox = true) => text = sourceText;
-        public void SetText(string sourceText, float arg0) => text = FormatArgs(sourceText, arg0);
-        public void SetText(string sourceText, float arg0, float arg1) => text = FormatArgs(sourceText, arg0, arg1);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2) => text = FormatArgs(sourceText, arg0, arg1, arg2);
-
-        // TMP's numeric placeholders: {i} or {i:d} where d is the number of decimals.
-        private static string FormatArgs(string source, params float[] args)
-        {
-            return Regex.Replace(source ?? string.Empty, @"\{(\d)(?::(\d+))?\}", m =>
-            {
-                int index = m.Groups[1].Value[0] - '0';
-                if (index >= args.Length) return m.Value;
-                int decimals = m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : 0;
-                return args[index].ToString("F" + decimals, System.Globalization.CultureInfo.InvariantCulture);
-            });
-        }
 
         public float alpha
         {
@@ -101,8 +86,6 @@ namespace TMPro
         public int maxVisibleLines { get; set; } = 99999;
         public float characterSpacing { get; set; }
         public float lineSpacing { get; set; }
-        public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
-        public bool isRightToLeftText { get; set; }
 
         public virtual void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { }
 
@@ -155,20 +138,6 @@ namespace TMPro
         public virtual int layoutPriority => 0;
         public virtual void CalculateLayoutInputHorizontal() { }
         public virtual void CalculateLayoutInputVertical() { }
-
-        public Vector2 GetRenderedValues() => GetPreferredValues();
-        public float renderedWidth => GetRenderedValues().x;
-        public float renderedHeight => GetRenderedValues().y;
-        public bool isTextOverflowing
-        {
-            get
-            {
-                var rt = rectTransform;
-                if (rt == null) return false;
-                var s = GetPreferredValues(m_Text, rt.rect.width, float.PositiveInfinity);
-                return s.y > rt.rect.height + 0.01f;
-            }
-        }
     }
 
     public class TextMeshProUGUI : TMP_Text { }

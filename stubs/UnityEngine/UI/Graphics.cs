@@ -38,22 +38,18 @@ namespace UnityEngine.UI
             }
         }
 
-        public int depth => -1;
         public virtual Material defaultMaterial => null;
         public virtual Material material
         {
             get => m_Material != null ? m_Material : defaultMaterial;
             set { if (m_Material == value) return; m_Material = value; SetMaterialDirty(); }
         }
-        public virtual Material materialForRendering => material;
         public virtual Texture mainTexture => null;
 
         public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
         public virtual void SetLayoutDirty() { }
         public virtual void SetVerticesDirty() { }
         public virtual void SetMaterialDirty() { }
-        public virtual void SetNativeSize() { }
-        public virtual void Rebuild(int update) { }
 
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => color = targetColor;
         public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
@@ -70,9 +66,6 @@ namespace UnityEngine.UI
     public class MaskableGraphic : Graphic
     {
         public bool maskable { get; set; } = true;
-        public bool isMaskingGraphic { get; set; }
-        public virtual void RecalculateMasking() { }
-        public virtual void RecalculateClipping() { }
     }
 
     public class Image : MaskableGraphic
@@ -99,21 +92,14 @@ namespace UnityEngine.UI
 
         public Type type { get; set; } = Type.Simple;
         public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-        public int fillOrigin { get; set; }
         public bool fillClockwise { get; set; } = true;
-        public bool fillCenter { get; set; } = true;
         public bool preserveAspect { get; set; }
-        public bool useSpriteMesh { get; set; }
-        public float pixelsPerUnitMultiplier { get; set; } = 1f;
-        public float alphaHitTestMinimumThreshold { get; set; }
 
         public float fillAmount
         {
             get => m_FillAmount;
             set { var v = Mathf.Clamp01(value); if (m_FillAmount == v) return; m_FillAmount = v; SetVerticesDirty(); }
         }
-
-        public bool hasBorder => false;
     }
 
     public class RawImage : MaskableGraphic

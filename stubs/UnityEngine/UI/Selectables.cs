@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [Serializable]
-    public struct ColorBlock : IEquatable<ColorBlock>
+    public struct ColorBlock
     {
         public Color normalColor;
         public Color highlightedColor;
@@ -27,14 +27,6 @@ namespace UnityEngine.UI
             colorMultiplier = 1f,
             fadeDuration = 0.1f,
         };
-
-        public bool Equals(ColorBlock other) => normalColor == other.normalColor && highlightedColor == other.highlightedColor
-            && pressedColor == other.pressedColor && selectedColor == other.selectedColor && disabledColor == other.disabledColor
-            && colorMultiplier == other.colorMultiplier && fadeDuration == other.fadeDuration;
-        public override bool Equals(object obj) => obj is ColorBlock other && Equals(other);
-        public override int GetHashCode() => HashCode.Combine(normalColor, highlightedColor, pressedColor, selectedColor, disabledColor, colorMultiplier, fadeDuration);
-        public static bool operator ==(ColorBlock a, ColorBlock b) => a.Equals(b);
-        public static bool operator !=(ColorBlock a, ColorBlock b) => !a.Equals(b);
     }
 
     /// <summary>Interactable UI element: state (interactable, pointer inside/down, selected) and its transition settings; nothing is drawn.</summary>
@@ -42,10 +34,6 @@ namespace UnityEngine.UI
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
         protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
-
-        private static readonly List<Selectable> s_Selectables = new List<Selectable>();
-        public static Selectable[] allSelectablesArray => s_Selectables.ToArray();
-        public static int allSelectableCount => s_Selectables.Count;
 
         private bool m_Interactable = true;
 
@@ -90,10 +78,8 @@ namespace UnityEngine.UI
             if (targetGraphic == null) targetGraphic = GetComponent<Graphic>();
         }
 
-        protected override void OnEnable() { base.OnEnable(); if (!s_Selectables.Contains(this)) s_Selectables.Add(this); }
         protected override void OnDisable()
         {
-            s_Selectables.Remove(this);
             isPointerInside = isPointerDown = hasSelection = false;
             base.OnDisable();
         }
@@ -348,10 +334,9 @@ namespace UnityEngine.UI
     /// Scroll view. Normalized positions are computed from content and viewport rects (as Unity does); when the content
     /// is missing or not larger than the viewport on an axis, the last value set on that axis is kept and returned.
     /// </summary>
-    public class ScrollRect : UIBehaviour, IScrollHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour, IScrollHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         private float m_StoredX, m_StoredY = 1f;
@@ -362,8 +347,6 @@ namespace UnityEngine.UI
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
         public float elasticity { get; set; } = 0.1f;
-        public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
         public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         public Scrollbar horizontalScrollbar { get; set; }
@@ -429,51 +412,17 @@ namespace UnityEngine.UI
             if (after != before) onValueChanged.Invoke(after);
         }
 
-        /// <summary>Scrolls by the wheel delta (scaled by scrollSensitivity, in content units) on the enabled axes.</summary>
+        /// <summary>Scrolls the content by the wheel delta (× scrollSensitivity) on the enabled axes.</summary>
         public virtual void OnScroll(PointerEventData data)
         {
-            if (!IsActive()) return;
-            var delta = data.scrollDelta;
-            delta.y *= -1f;
-            if (vertical && !horizontal && Mathf.Abs(delta.x) > Mathf.Abs(delta.y)) delta.y = delta.x;
-            if (horizontal && !vertical && Mathf.Abs(delta.y) > Mathf.Abs(delta.x)) delta.x = delta.y;
-            if (content == null) return;
-            var ap = content.anchoredPosition;
-            if (horizontal) ap.x -= delta.x * scrollSensitivity;
-            if (vertical) ap.y -= delta.y * scrollSensitivity;
+            if (!IsActive() || content == null) return;
             var before = normalizedPosition;
+            var ap = content.anchoredPosition;
+            if (horizontal) ap.x += data.scrollDelta.x * scrollSensitivity;
+            if (vertical) ap.y -= data.scrollDelta.y * scrollSensitivity;
             content.anchoredPosition = ap;
-            if (movementType == MovementType.Clamped) ClampContent();
             var after = normalizedPosition;
             if (after != before) onValueChanged.Invoke(after);
         }
-
-        private void ClampContent()
-        {
-            for (int axis = 0; axis < 2; axis++)
-            {
-                if (!Measure(axis, out _, out _, out _, out _)) continue;
-                float v = GetNormalizedPosition(axis);
-                if (v < 0f || v > 1f) SetNormalizedPosition(Mathf.Clamp01(v), axis);
-            }
-        }
-
-        public virtual void OnBeginDrag(PointerEventData eventData) { }
-
-        /// <summary>Moves the content by the drag delta on the enabled axes.</summary>
-        public virtual void OnDrag(PointerEventData eventData)
-        {
-            if (!IsActive() || content == null || eventData.button != PointerEventData.InputButton.Left) return;
-            var before = normalizedPosition;
-            var ap = content.anchoredPosition;
-            if (horizontal) ap.x += eventData.delta.x;
-            if (vertical) ap.y += eventData.delta.y;
-            content.anchoredPosition = ap;
-            if (movementType == MovementType.Clamped) ClampContent();
-            var after = normalizedPosition;
-            if (after != before) onValueChanged.Invoke(after);
-        }
-
-        public virtual void OnEndDrag(PointerEventData eventData) { }
     }
 }
