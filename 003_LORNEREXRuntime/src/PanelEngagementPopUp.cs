@@ -75,7 +75,7 @@ namespace LORNEREX.Runtime
 				? OnProceedClickAuthorized
 				: OnProceedClickUnauthorized);
 
-			_analyticsController.SendCustomEvent(AnalyticEventType.OpenEngagementPopUp, isSendToAppMetrica: true);
+			_analyticsController.SendCustomEvent(AnalyticEventType.OpenEngagementPopUp, addCommonParams: true);
 			// The button label text changes per state, so the button is rebuilt to fit it.
 			LayoutRebuilder.ForceRebuildLayoutImmediate(_proceedButton.transform as RectTransform);
 		}
@@ -89,7 +89,7 @@ namespace LORNEREX.Runtime
 			var customAnalyticsParameters = new CustomAnalyticsParameters();
 			customAnalyticsParameters.AddParameter("Source", "ApiaryDefence.EngagementPopup");
 			_analyticsController.SendCustomEvent(AnalyticEventType.OpenTalentCalendar, customAnalyticsParameters,
-				isSendToAppMetrica: true);
+				addCommonParams: true);
 
 			// BeforeCloseAction runs just before Close, after OnProceedClick and the analytics
 			// event have been sent.
@@ -145,7 +145,7 @@ namespace LORNEREX.Runtime
 			customAnalyticsParameters.AddParameter("Id", string.Empty);
 
 			_analyticsController.SendCustomEvent(AnalyticEventType.AuthorizeInTalent, customAnalyticsParameters,
-				isSendToAppMetrica: true);
+				addCommonParams: true);
 		}
 
 		private void SendTryAuthorizeInTalentEvent()
@@ -154,7 +154,7 @@ namespace LORNEREX.Runtime
 			customAnalyticsParameters.AddParameter("Source", "Settings");
 
 			_analyticsController.SendCustomEvent(AnalyticEventType.TryAuthorizeInTalent, customAnalyticsParameters,
-				isSendToAppMetrica: true);
+				addCommonParams: true);
 		}
 	}
 }

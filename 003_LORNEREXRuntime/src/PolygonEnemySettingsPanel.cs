@@ -1,4 +1,5 @@
 using LORNEREX.Runtime.Gameplay.Factories;
+using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
 using LORNEREX.Runtime.TranslatorService;
 using LORNEREX.Runtime.UI.HUD;

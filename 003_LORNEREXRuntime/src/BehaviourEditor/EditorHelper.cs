@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using LORNEREX.Runtime.Extensions;
+using LORNEREX.Runtime.UI.Panels;
 using BRAMENEX.WindowsService;
 
 namespace LORNEREX.Runtime.BehaviourEditor

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LORNEREX.Runtime.Extensions;
+using LORNEREX.Runtime.UI.Panels;
 using LORNEREX.Runtime.Music.Services;
 using LORNEREX.Runtime.Sounds;
 using LORNEREX.Runtime.StateMachine.HSM.Utilities;

@@ -161,7 +161,7 @@ namespace LORNEREX.Runtime.BehaviourEditor
             var type = model.Type;
             // Entry and Exit events are moved into the General pseudo-module, whatever Split
             // returned as the module.
-            if (type == ECommandType.Entry || type == ECommandType.Exit)
+            if (type == ECommandType.Enter || type == ECommandType.Exit)
                 _eventModule = GeneralModule;
 
             _commandModule = commandData.Module;
@@ -225,12 +225,12 @@ namespace LORNEREX.Runtime.BehaviourEditor
                 : _iconsProvider.GetModuleIcon(_eventModule);
 
             var modules = _variantsProvider.GetEventsModules()
-                .Select(tuple => (tuple.Module, Translator.GetModuleTranslation(tuple.Module), tuple.Icon));
+                .Select(tuple => (tuple.name, Translator.GetModuleTranslation(tuple.name), tuple.icon));
             _moduleSelection.Init(Translator.Get("PanelAddModule.ChooseModule"), modules, _eventModule,
                 Translator.GetModuleTranslation(_eventModule), spawnerIcon, OnEventModuleSelected);
 
             var variants = _variantsProvider.GetEventsForModule(_eventModule)
-                .Select(tuple => (tuple.Variant, Translator.GetEventTranslation(_eventModule, tuple.Variant), tuple.Icon));
+                .Select(tuple => (tuple.name, Translator.GetEventTranslation(_eventModule, tuple.name), tuple.icon));
             _variantSelection.Init(Translator.Get("PanelAddModule.ChooseEvent"), variants, _eventName,
                 Translator.GetEventTranslation(_eventModule, _eventName), _iconsProvider.GetModuleIcon(_eventModule, _eventName),
                 OnEventSelected);
@@ -272,13 +272,13 @@ namespace LORNEREX.Runtime.BehaviourEditor
             _commandState.SetActiveState();
 
             var modules = _variantsProvider.GetCommandsModules()
-                .Select(tuple => (tuple.Module, Translator.GetModuleTranslation(tuple.Module), tuple.Icon));
+                .Select(tuple => (tuple.name, Translator.GetModuleTranslation(tuple.name), tuple.icon));
             _moduleSelection.Init(Translator.Get("PanelAddModule.ChooseModule"), modules, _commandModule,
                 Translator.GetModuleTranslation(_commandModule), _iconsProvider.GetModuleIcon(_commandModule),
                 OnCommandModuleSelected);
 
             var variants = _variantsProvider.GetCommandsInModule(_commandModule)
-                .Select(tuple => (tuple.Variant, Translator.GetCommandTranslation(_commandModule, tuple.Variant), tuple.Icon));
+                .Select(tuple => (tuple.name, Translator.GetCommandTranslation(_commandModule, tuple.name), tuple.icon));
             _variantSelection.Init(Translator.Get("PanelAddModule.ChooseCommand"), variants, _commandName,
                 Translator.GetCommandTranslation(_commandModule, _commandName),
                 _iconsProvider.GetModuleIcon(_commandModule, _commandName), OnCommandSelected);
@@ -350,9 +350,9 @@ namespace LORNEREX.Runtime.BehaviourEditor
             // User-input parameters show their raw text. The others show a translated name.
             var parameterVariants = _paramType.IsUserInputParameter()
                 ? _variantsProvider.GetParameterVariants(_commandModule, _commandName)
-                    .Select(tuple => (tuple.Variant, tuple.Variant, tuple.Icon))
+                    .Select(tuple => (tuple.name, tuple.name, tuple.icon))
                 : _variantsProvider.GetParameterVariants(_commandModule, _commandName)
-                    .Select(tuple => (tuple.Variant, Translator.GetParameterTranslation(tuple.Variant), tuple.Icon));
+                    .Select(tuple => (tuple.name, Translator.GetParameterTranslation(tuple.name), tuple.icon));
             _variantSelection.Init(Translator.Get("PanelAddModule.ChooseParam"), parameterVariants, _paramValue,
                 Translator.GetParameterTranslation(_paramValue), null, OnParamSelected);
 

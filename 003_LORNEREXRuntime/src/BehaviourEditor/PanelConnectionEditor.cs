@@ -293,11 +293,11 @@ namespace LORNEREX.Runtime.BehaviourEditor
             // string is "left op right" with single spaces, for example "Timer.Value > 0".
             string leftOperand = _leftOperand.IsNumberParameter
                 ? _leftOperand.Value
-                : _variablesModules[_leftOperand.ModuleIndex].text + "." + _variantsProvider.GetVariablesInModule(_variablesModules[_leftOperand.ModuleIndex].text).ElementAt(_leftOperand.ValueIndex).text;
+                : _variablesModules[_leftOperand.ModuleIndex].text + "." + _variantsProvider.GetVariablesInModule(_variablesModules[_leftOperand.ModuleIndex].text).ElementAt(_leftOperand.ValueIndex).name;
 
             string rightOperand = _rightOperand.IsNumberParameter
                 ? _rightOperand.Value
-                : _variablesModules[_rightOperand.ModuleIndex].text + "." + _variantsProvider.GetVariablesInModule(_variablesModules[_rightOperand.ModuleIndex].text).ElementAt(_rightOperand.ValueIndex).text;
+                : _variablesModules[_rightOperand.ModuleIndex].text + "." + _variantsProvider.GetVariablesInModule(_variablesModules[_rightOperand.ModuleIndex].text).ElementAt(_rightOperand.ValueIndex).name;
 
             // The condition is empty when the toggle is off or either operand is empty. Loading
             // treats anything that does not split into exactly 3 tokens as having no condition.

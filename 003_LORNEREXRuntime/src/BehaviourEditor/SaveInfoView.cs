@@ -1,3 +1,4 @@
+using System;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
 using TMPro;
 using UnityEngine;
@@ -31,6 +32,33 @@ namespace LORNEREX.Runtime.BehaviourEditor
         [SerializeField] private GameObject _notAvailableLayout;
 
         public SaveInfo Info { get; private set; }
+
+        /// <summary>Format of the save date shown in a row.</summary>
+        private const string DateFormat = "dd.MM.yyyy HH:mm";
+
+        /// <summary>
+        /// Fills the row from a save and binds its buttons: a click reports the save, delete
+        /// reports this row. A not available save shows its other layout and cannot be clicked.
+        /// </summary>
+        public void Init(SaveInfo info, Sprite icon, bool isAvailable, Action<SaveInfo> onClick, Action<SaveInfoView> onDelete)
+        {
+            Info = info;
+            Unsubscribe();
+
+            _availableLayout.SetActive(isAvailable);
+            _notAvailableLayout.SetActive(!isAvailable);
+
+            var date = info.Date.ToString(DateFormat);
+            (isAvailable ? _robotIcon : _robotIconNotAvailable).sprite = icon;
+            (isAvailable ? _name : _nameNotAvailable).text = info.Name;
+            (isAvailable ? _date : _dateNotAvailable).text = date;
+
+            _clickButton.interactable = isAvailable;
+            _clickButton.onClick.AddListener(() => onClick?.Invoke(Info));
+            _deleteButton.onClick.AddListener(() => onDelete?.Invoke(this));
+
+            Show();
+        }
 
         public void Unsubscribe()
         {

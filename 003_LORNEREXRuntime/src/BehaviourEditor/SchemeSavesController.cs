@@ -292,7 +292,7 @@ namespace LORNEREX.Runtime.BehaviourEditor
       }
       
       // Null statistic data is sent when the name is unchanged.
-      _requests.StoreActivityData(contextId, statisticData);
+      _requests.StoreActivityData(contextId, statisticData, null, null);
     }
 
     private Dictionary<string, string> FillMetaData(Version platformVersion, PlayerUnitType unitType, DateTime creationDate, string name) =>

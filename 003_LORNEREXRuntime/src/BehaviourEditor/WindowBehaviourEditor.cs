@@ -8,6 +8,7 @@ using LORNEREX.Runtime.Music.Services;
 using LORNEREX.Runtime.Sounds;
 using LORNEREX.Runtime.Statistics;
 using LORNEREX.Runtime.UI.Onboarding;
+using LORNEREX.Runtime.UI.Panels;
 using LORNEREX.Runtime.UI.Windows;
 using BRAMENEX.WindowsService;
 using Newtonsoft.Json.Linq;
@@ -214,7 +215,7 @@ namespace LORNEREX.Runtime.BehaviourEditor
             _deletedItemsCount = 0;
 
             string contextId = _contextProvider.GetContextId(CommonContextConstantNames.OpeningEditor);
-            _requests.StoreActivityData(contextId: contextId);
+            _requests.StoreActivityData(contextId, null, null, null);
         }
 
         private void TrackOnCloseStatistic()
@@ -233,7 +234,7 @@ namespace LORNEREX.Runtime.BehaviourEditor
             };
 
             _timeSinceStart = -1f;
-            _requests.StoreActivityData(contextId: contextId, additionalData: additionalData);
+            _requests.StoreActivityData(contextId, additionalData, null, null);
         }
 
         /// <summary>

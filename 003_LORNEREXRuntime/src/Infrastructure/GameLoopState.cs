@@ -1,6 +1,7 @@
 using System;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
 using LORNEREX.Runtime.Gameplay.Services.BattleSpeed;
+using LORNEREX.Runtime.Infrastructure.Services;
 using LORNEREX.Runtime.Infrastructure.Services.Base;
 using LORNEREX.Runtime.Infrastructure.Services.EventBusService;
 using LORNEREX.Runtime.Music.Services;

@@ -4,6 +4,7 @@ using LORNEREX.Runtime.Gameplay.Services;
 using LORNEREX.Runtime.UI.Services;
 using BRAMENEX.GameStateMachineService;
 using LORNEREX.Runtime.UI.Screens;
+using LORNEREX.Runtime.Infrastructure.Services;
 using LORNEREX.Runtime.Infrastructure.Services.Base;
 using BRAMENEX.SceneLoaderService;
 

@@ -4,6 +4,7 @@ using LORNEREX.Runtime.Gameplay.Debug;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.RatingSystem;
 using LORNEREX.Runtime.Gameplay.Services;
 using LORNEREX.Runtime.Infrastructure.BackendServer.Interfaces;
+using LORNEREX.Runtime.Infrastructure.Services;
 using LORNEREX.Runtime.Music.Services;
 using LORNEREX.Runtime.Sounds;
 using LORNEREX.Runtime.UI.Screens;

@@ -6,6 +6,7 @@ using LORNEREX.Runtime.Core.CodeBase.Runtime.Tools;
 using LORNEREX.Runtime.Core.CodeBase.Runtime.Tools.Models;
 using LORNEREX.Runtime.Data.Experience;
 using LORNEREX.Runtime.Extensions;
+using LORNEREX.Runtime.Gameplay.Data;
 using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
 using LORNEREX.Runtime.Infrastructure.BackendServer;

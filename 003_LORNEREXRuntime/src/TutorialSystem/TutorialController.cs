@@ -209,7 +209,7 @@ namespace LORNEREX.Runtime.TutorialSystem
 
         private void ShowSubStep(ETutorialStep step, TutorialMessageModel model, Action onPanelClosed)
         {
-            var narrator = _bear != BearID.Empty ? _bear : model.NarratorOverride.GetValueOrDefault(_settings.DefaultNarrator);
+            var narrator = _bear != BearID.None ? _bear : model.NarratorOverride.GetValueOrDefault(_settings.DefaultNarrator);
             // Despite the name, this is true when the override key is empty, meaning the
             // narrator's own name is used.
             var useCustomNarratorNameKeyOverride = model.NarratorNameLocalizationKeyOverride.IsNullOrEmpty();
@@ -217,7 +217,7 @@ namespace LORNEREX.Runtime.TutorialSystem
                 ? _translator.GetBear(narrator)
                 : _translator.Get(model.NarratorNameLocalizationKeyOverride);
             // Before a bear has been set, the narrator icon always uses the male variant.
-            var gender = _bear != BearID.Empty ? _gender : BearGender.Male; // при первом запуске мальчик
+            var gender = _bear != BearID.None ? _gender : BearGender.Male; // при первом запуске мальчик
             var narratorIcon = _iconsProvider.GetBear(narrator, gender);
             var message = model.KeyOverride.IsNullOrEmpty()
                 ? _translator.GetTutorMessage(step)

@@ -67,11 +67,11 @@ namespace LORNEREX.Runtime.TutorialSystem
 
             if (GUILayout.Button("Complete basics"))
             {
-                // Relies on enum declaration order: every value declared before Bonuses counts as
-                // a basic step.
+                // Relies on enum value order: every step before TutorialCompleted (the ordered
+                // steps 1 to 13) counts as a basic step.
                 foreach (ETutorialStep step in Enum.GetValues(typeof(ETutorialStep)))
                 {
-                    if (step >= ETutorialStep.Bonuses)
+                    if (step >= ETutorialStep.TutorialCompleted)
                     {
                         break;
                     }

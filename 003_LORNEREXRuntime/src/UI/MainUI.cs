@@ -24,10 +24,12 @@ namespace LORNEREX.Runtime.UI
 
         void Start()
         {
+            _achievementService.AchievementUnlocked += OnAchievementUnlocked;
         }
 
         private void OnDestroy()
         {
+            _achievementService.AchievementUnlocked -= OnAchievementUnlocked;
         }
 
         private void OnAchievementUnlocked(AchievementBase achievement)

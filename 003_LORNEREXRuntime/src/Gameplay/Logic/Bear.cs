@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LORNEREX.Runtime.Gameplay.Data;
 using LORNEREX.Runtime.Infrastructure.Services;
 
 namespace LORNEREX.Runtime.Gameplay.Logic

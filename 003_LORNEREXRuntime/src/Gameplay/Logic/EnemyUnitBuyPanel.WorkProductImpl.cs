@@ -3,6 +3,7 @@ using LORNEREX.Runtime.Gameplay.Factories;
 using LORNEREX.Runtime.Gameplay.Saves;
 using LORNEREX.Runtime.Gameplay.Services;
 using LORNEREX.Runtime.UI.Elements;
+using LORNEREX.Runtime.UI.HUD;
 using LORNEREX.Runtime.UI.Services;
 using BRAMENEX.IconsService;
 using BRAMENEX.LogService;

@@ -9,6 +9,7 @@ using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
 using LORNEREX.Runtime.Gameplay.Logic.WaveSystem;
 using LORNEREX.Runtime.Gameplay.Saves;
 using LORNEREX.Runtime.Gameplay.Services;
+using LORNEREX.Runtime.UI.HUD;
 using BRAMENEX.WindowsService;
 using UnityEngine;
 using UnityEngine.EventSystems;

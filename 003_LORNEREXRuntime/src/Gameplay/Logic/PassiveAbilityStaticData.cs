@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LORNEREX.Runtime.Infrastructure.Services;
 using UnityEngine;
 
 namespace LORNEREX.Runtime.Gameplay.Logic

@@ -3,6 +3,7 @@ using LORNEREX.Runtime.Data.UnitModule;
 using LORNEREX.Runtime.Gameplay.Data;
 using LORNEREX.Runtime.Gameplay.Services;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
+using LORNEREX.Runtime.Infrastructure.Services;
 using UnityEngine;
 
 namespace LORNEREX.Runtime.Gameplay.Logic

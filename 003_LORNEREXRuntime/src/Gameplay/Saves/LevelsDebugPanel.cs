@@ -1,3 +1,4 @@
+using LORNEREX.Runtime.Infrastructure;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
 using LORNEREX.Runtime.Infrastructure.Services;
 using LORNEREX.Runtime.TranslatorService;

@@ -1,3 +1,4 @@
+using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Gameplay.Services.Achievements;
 using LORNEREX.Runtime.Gameplay.Saves;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;

@@ -52,7 +52,7 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
         /// Queues activity locally; SendAllStoredActivity posts the queue and
         /// DeleteAllStoredActivity drops it.
         /// </summary>
-        void StoreActivityData(string contextId, JObject additionalData = null, JObject sessions = null, IReadOnlyDictionary<string, string> additionalInfos = null);
+        void StoreActivityData(string contextId, JObject metrics = null, JObject sessions = null, IReadOnlyDictionary<string, string> additionalInfos = null);
         /// <summary>
         /// Caches the artefact content locally and returns a key that refers to it.
         /// </summary>

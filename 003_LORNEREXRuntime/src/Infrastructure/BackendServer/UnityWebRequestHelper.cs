@@ -74,7 +74,7 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
         {
             try
             {
-                var buildInfo = Resources.Load<BuildInfo>(nameof(BuildInfo));
+                var buildInfo = Resources.Load<BrabeVo.BuildTracking.BuildInfo>(nameof(BuildInfo));
                 if (buildInfo != null && !string.IsNullOrEmpty(buildInfo.Index) && buildInfo.Index != "N/A")
                     return buildInfo.Index;
             }

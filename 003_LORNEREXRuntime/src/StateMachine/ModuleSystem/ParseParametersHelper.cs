@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace LORNEREX.Runtime.StateMachine.ModuleSystem
@@ -19,6 +20,17 @@ namespace LORNEREX.Runtime.StateMachine.ModuleSystem
                 "min" => false,
                 _ => throw new ArgumentException($"Parameter is {parameters}, should \u043c\u0430\u043a\u0441/\u043c\u0438\u043d")
             };
+        }
+
+        /// <summary>
+        /// Reads a typed-in number with either decimal separator, e.g. "2.5" or "2,5".
+        /// </summary>
+        public static float ParseFloatParameter(string parameters)
+        {
+            if (float.TryParse(parameters?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+                return value;
+
+            throw new ArgumentException($"Parameter is {parameters}, should be a number");
         }
 
         /// <summary>

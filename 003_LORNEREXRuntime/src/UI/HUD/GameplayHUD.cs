@@ -1,4 +1,5 @@
 using LORNEREX.Runtime.BehaviourEditor;
+using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
 using LORNEREX.Runtime.Gameplay.Saves;

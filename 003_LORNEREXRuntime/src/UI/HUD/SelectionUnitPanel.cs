@@ -278,7 +278,7 @@ namespace LORNEREX.Runtime.UI.HUD
          // show callback, and the steps up to the instruction are marked finished.
          if(!_tutorialController.IsCompleted(ETutorialStep.Programming))
          {
-            _tutorialController.TryShow(ETutorialStep.Programming, onShow: () =>
+            _tutorialController.TryShow(ETutorialStep.Programming, beforePanelOpen: () =>
                                                                            {
                                                                               _windowService.Open<WindowBehaviourEditor>();
                                                                            });

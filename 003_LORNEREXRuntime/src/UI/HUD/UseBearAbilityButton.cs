@@ -106,7 +106,7 @@ namespace LORNEREX.Runtime.UI.HUD
             
             _panelsService.Show<AbilityUsagePanel>();
             _bearController.CurrentBear.UseAbility(_ability.ID);
-            _waveStatistics.Add(PlayerStats.AbilityUsedNumber);
+            _waveStatistics.Add(PlayerStats.AbilityUsedNumber, 1);
             _soundService.PlayShotSound(SoundsID.UIButtonClick);
             if (_ability.ActivationSoundId != SoundsID.None) _soundService.PlayShotSound(_ability.ActivationSoundId);
             

@@ -1,5 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
+using LORNEREX.Runtime.BehaviourEditor;
 using LORNEREX.Runtime.Extensions;
 using LORNEREX.Runtime.Sounds;
 using TMPro;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Infrastructure.Services;
 using LORNEREX.Runtime.TranslatorService;
 using UnityEngine;

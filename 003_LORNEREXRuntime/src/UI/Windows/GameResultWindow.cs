@@ -94,7 +94,7 @@ namespace LORNEREX.Runtime.UI.Windows
         {
             SoundService.PlayShotSound(SoundsID.UIButtonClick);
             // Only a win forces a save; a loss resets saves instead.
-            _savesService.Save(force:true);
+            _savesService.Save(executeBeforeSave: true);
             ShowResults(isWin: true).Forget();
         }
 

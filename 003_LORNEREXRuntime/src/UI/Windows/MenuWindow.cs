@@ -1,5 +1,6 @@
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
 using LORNEREX.Runtime.Gameplay.Saves;
+using LORNEREX.Runtime.Infrastructure;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
 using UnityEngine;
 using UnityEngine.UI;
@@ -81,7 +82,7 @@ namespace LORNEREX.Runtime.UI.Windows
             // Reloads saved data and discards unsaved battle progress before returning to the main
             // menu.
             _savesService.Load();
-            _gameStateMachine.Enter<LoadSceneState, string, int>(AssetName.Scene.MainMenu);
+            _gameStateMachine.Enter<LoadSceneState, string, int>(AssetName.Scene.MainMenu, 0);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
             // the base instead.
             if (_characterFactory.Registry.AllPlayerUnit.Count > 0)
             {
-                FindTarget(distanceMult: 1f);
+                FindTarget(tolerance: 1f);
             }
             else
             {

@@ -35,7 +35,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                 .Condition(() => Health.Current <= _criticalHealth)
                 .Do(() =>
                 {
-                    FindTarget(distanceMult: 1f);
+                    FindTarget(tolerance: 1f);
                     _target1 = Target;
                     // Movement and melee are reset only when both no target was found and no
                     // attack is active.

@@ -49,7 +49,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                 .Condition(() => !IsAttack || Target == null)
                 .Do(() =>
                 {
-                    FindTarget(distanceMult: 1f);
+                    FindTarget(tolerance: 1f);
                     _target = Target;
                     // Uses "or", unlike the critical-health subclasses, so the enemy goes back to
                     // the base whenever attack is not active, even with a target.

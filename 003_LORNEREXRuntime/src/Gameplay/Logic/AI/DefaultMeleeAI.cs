@@ -42,7 +42,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                 .Condition(() => !IsAttack || Target == null)
                 .Do(() =>
                 {
-                    FindTarget(distanceMult: 1f);
+                    FindTarget(tolerance: 1f);
                     _target = Target;
                     // Stopping the weapon together with the return to base keeps melee from going
                     // on after the target is lost.

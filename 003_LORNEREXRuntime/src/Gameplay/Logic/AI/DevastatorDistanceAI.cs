@@ -32,7 +32,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                 .Condition(() => Health.Current <= _criticalHealth)
                 .Do(() =>
                 {
-                    FindTarget(distanceMult: 1f);
+                    FindTarget(tolerance: 1f);
                     if (Target == null && !IsAttack)
                     {
                         Movement.SetMovementType(EnemyMovementType.ToBase);

@@ -32,7 +32,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                 {
                     // At or below _criticalHealth any nearby unit can become the target, not just
                     // one ahead.
-                    FindTarget(distanceMult: 1f);
+                    FindTarget(tolerance: 1f);
                     if (Target == null && !IsAttack)
                     {
                         Movement.SetMovementType(EnemyMovementType.ToBase);

@@ -27,7 +27,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
             // An empty registry skips the search entirely.
             if (_characterFactory.Registry.AllPlayerUnit.Count > 0)
             {
-                FindTarget(distanceMult: 1f);
+                FindTarget(tolerance: 1f);
             }
             else
             {

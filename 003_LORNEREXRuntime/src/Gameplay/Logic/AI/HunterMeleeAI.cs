@@ -27,7 +27,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
             // With no player units the search is skipped and the enemy is sent to the base.
             if (_characterFactory.Registry.AllPlayerUnit.Count > 0)
             {
-                FindTarget(distanceMult: 1f);
+                FindTarget(tolerance: 1f);
             }
             else
             {

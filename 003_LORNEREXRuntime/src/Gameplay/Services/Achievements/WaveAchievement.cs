@@ -1,4 +1,5 @@
 using System;
+using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
 using LORNEREX.Runtime.Gameplay.Services.Achievements.Models;
 using LORNEREX.Runtime.Infrastructure.Services;
@@ -67,7 +68,7 @@ namespace LORNEREX.Runtime.Gameplay.Services.Achievements
             }
 
             // In infinite mode the infinite wave counter is compared instead of the regular one.
-            uint currentWave = _waveController.IsInfinite ? _waveController.InfiniteWave : _waveController.Wave;
+            int currentWave = _waveController.IsInfinite ? _waveController.InfiniteWave : _waveController.Wave;
             if (currentWave != _data.TargetWave)
             {
                 return;

@@ -15,7 +15,7 @@ namespace LORNEREX.Runtime.StateMachine.ModuleSystem.BaseSensor
         /// <summary>
         /// "BaseCom" here must match the EventName.BaseCom prefix and the value keys below.
         /// </summary>
-        public BaseSensorModule(Transform playerUnitTransform, PlayerBase playerBase, LocalEventBus eventBus) : base("BaseCom")
+        public BaseSensorModule(Transform playerUnitTransform, PlayerBase playerBase, LocalEventBus eventBus) : base("BaseCom", null)
         {
             _playerBase = playerBase;
             _eventBus = eventBus;

@@ -1,5 +1,4 @@
 using LORNEREX.Runtime.StateMachine.ModuleSystem.Counter;
-using GameDatabase.Model;
 
 namespace LORNEREX.Runtime.StateMachine.ModuleSystem.Commands
 {

@@ -16,6 +16,21 @@ namespace LORNEREX.Runtime.StateMachine.ModuleSystem.Counter
             {"MechSensor.Charger.Progress", 0.0f}
         };
 
+        /// <summary>
+        /// The commands get this module as their variables; the counter reads 0 before its first
+        /// command.
+        /// </summary>
+        public VariablesModule(string name, LocalEventBus eventBus, VariableCommand[] commands) : base(name, commands)
+        {
+            _eventBus = eventBus;
+            Values[VariableNames.Counter.Value] = 0f;
+
+            foreach (var command in commands)
+            {
+                command.Variables = this;
+            }
+        }
+
         public bool TryGetValue(string key, out float value)
         {
             return Values.TryGetValue(key, out value);

@@ -14,6 +14,7 @@ using LORNEREX.Runtime.TranslatorService;
 using LORNEREX.Runtime.TutorialSystem;
 using LORNEREX.Runtime.Utils;
 using LORNEREX.Runtime.UI.Elements;
+using LORNEREX.Runtime.UI.Panels;
 using LORNEREX.Runtime.UI.Panels.MainMenu;
 using BRAMENEX.WindowsService;
 using System.Text;
@@ -428,9 +429,9 @@ namespace LORNEREX.Runtime.UI.Windows.MainMenu
 
             RefreshWindow();
 
-            // Only a Successful result sends the success event. The attempt event has already been
+            // Only a Success result sends the success event. The attempt event has already been
             // sent before the await.
-            if (result != ELoginResult.Successful)
+            if (result != ELoginResult.Success)
             {
                 PanelsService.Show<ErrorPanel, string>(Translator.Get("ErrorPopUp.TryAgainLater"));
                 return;
@@ -457,7 +458,7 @@ namespace LORNEREX.Runtime.UI.Windows.MainMenu
 
             RefreshWindow();
 
-            if (result != ELoginResult.Successful)
+            if (result != ELoginResult.Success)
             {
                 PanelsService.Show<ErrorPanel, string>(Translator.Get("ErrorPopUp.TryAgainLater"));
             }

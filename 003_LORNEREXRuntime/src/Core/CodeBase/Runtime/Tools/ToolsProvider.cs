@@ -170,11 +170,11 @@ namespace LORNEREX.Runtime.Core.CodeBase.Runtime.Tools
             {
                 if (_dataService.TryGet(GetDataKey(traditionId), out toolsList))
                 {
-                    LogService.Log<ToolsProvider>($"Используется закэшированный список инструментов для традиции #{traditionId} ({bearID}");
+                    LogService.Log<ToolsProvider>($"Используется закэшированный список инструментов для традиции #{traditionId} ({bearID}", LogLevel.Debug);
                 }
                 else
                 {
-                    LogService.Log<ToolsProvider>($"Используется зашитый в билд список инструментов для традиции #{traditionId} ({bearID}");
+                    LogService.Log<ToolsProvider>($"Используется зашитый в билд список инструментов для традиции #{traditionId} ({bearID}", LogLevel.Debug);
                     ToolModel[] toolModels = _database.Tools.Where(x => x.TraditionId == bearID).ToArray();
                     _bearTools[bearID].AddRange(toolModels);
                     _tools.AddRange(toolModels);

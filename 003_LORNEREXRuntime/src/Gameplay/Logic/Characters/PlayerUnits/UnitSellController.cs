@@ -27,7 +27,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits
         public uint GetSellPrice(PlayerUnit unit)
         {
             if (_battle.IsTutorialLevel)
-                return unit.Config.TutorOverrideSellPrice ?? unit.Config.Price;
+                return unit.Config.TutorOverrideSellPrice?.GetValueOrDefault(unit.Config.Price) ?? unit.Config.Price;
             return unit.Config.Price;
         }
 

@@ -54,7 +54,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits
         public uint GetUpgradePrice(PlayerUnit unit)
         {
             if (_battle.IsTutorialLevel)
-                return unit.Config.TutorOverrideUpgradePrice ?? unit.Config.UpgradePrice;
+                return unit.Config.TutorOverrideUpgradePrice?.GetValueOrDefault(unit.Config.UpgradePrice) ?? unit.Config.UpgradePrice;
             return unit.Config.UpgradePrice;
         }
 

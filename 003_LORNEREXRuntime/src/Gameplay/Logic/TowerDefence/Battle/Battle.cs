@@ -429,7 +429,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle
             // tutorial's completion callback.
             if (_waveController.Level == 2 && _tutorialController.IsCompleted(ETutorialStep.GiveFeedback) is false)
             {
-                _tutorialController.TryShow(ETutorialStep.GiveFeedback,0, completedCallback:() =>
+                _tutorialController.TryShow(ETutorialStep.GiveFeedback,0, onCompleted:() =>
                 {
                     GameWin?.Invoke();
                 });

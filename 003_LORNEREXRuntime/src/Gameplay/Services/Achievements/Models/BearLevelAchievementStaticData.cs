@@ -1,3 +1,4 @@
+using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Infrastructure.Services;
 using UnityEngine;
 

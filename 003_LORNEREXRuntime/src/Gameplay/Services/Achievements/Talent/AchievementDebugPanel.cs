@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Infrastructure.Services;
 using BRAMENEX.DebugSystem;
 using UnityEngine;

@@ -1,4 +1,5 @@
 using System;
+using LORNEREX.Runtime.Infrastructure;
 using LORNEREX.Runtime.Infrastructure.Services;
 using LORNEREX.Runtime.UI.Panels;
 using BRAMENEX.WindowsService;

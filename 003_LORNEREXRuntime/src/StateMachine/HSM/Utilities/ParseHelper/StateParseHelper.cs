@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LORNEREX.Runtime.StateMachine.ModuleSystem.ConstNames;
 using UnityEngine;
 
 namespace LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper
@@ -215,6 +216,11 @@ namespace LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper
     {
         private const string Enter = "entry/";
         private const string Exit = "exit/";
+        private static readonly string[] ConditionOperations =
+        {
+            OperationNames.LessOrEqual, OperationNames.GreaterOrEqual, OperationNames.Equal,
+            OperationNames.NotEqual, OperationNames.Less, OperationNames.Greater
+        };
 
         /// <summary>
         /// Walks the lines in order: a header (entry/, exit/ or "name/") sets the section, and each
@@ -304,6 +310,28 @@ namespace LORNEREX.Runtime.StateMachine.HSM.Utilities.ParseHelper
             return transition;
         }
         
+        /// <summary>
+        /// Splits a condition such as "Timer.Value >= 3" at its operator; two-character operators
+        /// are tried first, so "&lt;=" is not read as "&lt;". False when an operand is missing.
+        /// </summary>
+        public static bool TrySplitCondition(string condition, out string left, out string operation, out string right)
+        {
+            foreach (string candidate in ConditionOperations)
+            {
+                int index = condition?.IndexOf(candidate, StringComparison.Ordinal) ?? -1;
+                if (index <= 0)
+                    continue;
+
+                left = condition.Substring(0, index).Trim();
+                operation = candidate;
+                right = condition.Substring(index + candidate.Length).Trim();
+                return left.Length > 0 && right.Length > 0;
+            }
+
+            left = operation = right = null;
+            return false;
+        }
+
         private static LineType GetLineType(string line)
         {
             if (string.IsNullOrEmpty(line))

@@ -126,7 +126,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Characters.Enemies.Attack
                     // Read after ApplyDamage, so a kill from this very hit is counted.
                     if (rigidbody.GetComponent<CharacterDeath>().IsDead)
                     {
-                        _waveStatistics.Add(owner, UnitStats.UnitsKilled);
+                        _waveStatistics.Add(owner, UnitStats.UnitsKilled, 1);
                     }
                     break;
                 

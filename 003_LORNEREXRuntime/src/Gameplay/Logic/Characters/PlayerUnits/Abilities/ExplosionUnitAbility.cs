@@ -48,7 +48,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits.Abilities
             Radius = GetComponent<SphereCollider>().radius;
             // The scanner gets the radius as it was at Awake and raises the named events when
             // targets enter or leave that zone.
-            _eventInvoker = new TargetUnitRangeScanner(ownerUnit: Robot, self: transform, radius: Radius, eventNameOnEnter: "Detonation.TargetEnteredZone", eventNameOnExit: "Detonation.TargetLeftZone");
+            _eventInvoker = new TargetUnitRangeScanner(robot: Robot, transform: transform, range: Radius, eventNameTargetInRange: "Detonation.TargetEnteredZone", eventNameTargetOutRange: "Detonation.TargetLeftZone");
         }
 
         protected override void PrepareActivate()
