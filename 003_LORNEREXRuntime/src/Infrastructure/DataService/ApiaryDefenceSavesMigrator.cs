@@ -48,9 +48,12 @@ namespace LORNEREX.Runtime.Infrastructure.DataService
 
             if (!Application.isMobilePlatform)
             {
-                // The registry copy has to finish before playerID and playerSecret are read,
+                // The prefs copy (the registry on Windows, the prefs file on Linux) has to finish before playerID and playerSecret are read,
                 // because those keys come from the old game's prefs.
-                MigrateWinPrefs();
+                if (Application.platform == RuntimePlatform.LinuxPlayer)
+                    MigrateLinuxPrefs();
+                else
+                    MigrateWinPrefs();
 
                 PlayerPrefsStorage.TryGet("playerID", out string playerId);
                 PlayerPrefsStorage.TryGet("playerSecret", out string playerSecret);

@@ -10,6 +10,8 @@ using LORNEREX.Runtime.Infrastructure.Services.EventBusService;
 using CR.DataService;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Player;
 using LORNEREX.Runtime.Gameplay.Saves;
+using LORNEREX.Runtime.Gameplay.Services;
+using LORNEREX.Runtime.Gameplay.Services.Achievements;
 using LORNEREX.Runtime.Gameplay.Services.BattleSpeed;
 using LORNEREX.Runtime.Meta;
 using LORNEREX.Runtime.Statistics;
@@ -253,6 +255,9 @@ namespace LORNEREX.Runtime.Infrastructure.Installers
             Container
                 .Bind<ExperienceCalculator>()
                 .AsSingle();
+            
+            Container.Bind<AchievementRewardService>().AsSingle();
+            Container.BindInterfacesTo<AchievementService>().AsSingle();
             
             Container
                 .BindInterfacesTo<Statistics.Statistics>()

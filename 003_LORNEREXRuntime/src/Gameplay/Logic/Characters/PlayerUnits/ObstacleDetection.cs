@@ -80,7 +80,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits
             {
                 _timer = 0;
 
-                _robot.TryGetLocalVariable("МодульДвижения.ДистанцияПоПоследнейКоманде", out Distance);
+                _robot.TryGetLocalVariable("Navigation.LastMoveDistance", out Distance);
                 CheckCollision();
                 // An obstacle hit skips the border check and leaves the crossing flags unchanged
                 // this round.
