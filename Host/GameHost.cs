@@ -51,9 +51,10 @@ namespace Host
             typeof(MenuDatabaseInstaller), typeof(TutorialServiceInstaller)
         };
 
+        // The level's own asset provider instantiates through the scene container (HUD buttons, bear tools need its bindings).
         private static readonly Type[] LevelInstallers =
         {
-            typeof(WindowsServiceInstaller), typeof(DebugSystemInstaller), typeof(LevelInstaller),
+            typeof(AssetManagerInstaller), typeof(WindowsServiceInstaller), typeof(DebugSystemInstaller), typeof(LevelInstaller),
             typeof(LevelDatabaseInstaller), typeof(UnitInstaller), typeof(BearLogicInstaller),
             typeof(EditorInstaller), typeof(TutorialServiceInstaller)
         };
@@ -73,7 +74,7 @@ namespace Host
         private static void RegisterScenes()
         {
             SceneManager.RegisterSceneBuilder(AssetName.Scene.MainMenu, () => RunSceneContext(MainMenuInstallers));
-            SceneManager.RegisterSceneBuilder(AssetName.Scene.StartLevel, () => RunSceneContext(LevelInstallers));
+            SceneManager.RegisterSceneBuilder(AssetName.Scene.StartLevel, BuildLevelScene);
             foreach (var visuals in LevelVisualsScenes())
             {
                 SceneManager.RegisterSceneBuilder(visuals, () => { });
@@ -87,6 +88,18 @@ namespace Host
             Resources.LoadAll<LORNEREX.Runtime.Gameplay.Logic.WaveSystem.LevelsInfo>(AssetDirectory.Level.Root)
                 .SelectMany(info => info.WaveGroupList).Select(level => level.VisualsSceneName)
                 .Where(name => !string.IsNullOrEmpty(name)).Distinct();
+
+        /// <summary>
+        /// The level scene: its camera looking down on the battlefield (the grid's 15x15 cells from the origin), and
+        /// the installers, whose scene objects (grid, base, spawners, battlefield collider) come from their data.
+        /// </summary>
+        private static void BuildLevelScene()
+        {
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.transform.SetPositionAndRotation(new Vector3(7.5f, 20f, 7.5f), Quaternion.Euler(90f, 0f, 0f));
+            camera.AddComponent<Camera>();
+            RunSceneContext(LevelInstallers);
+        }
 
         private static void RunSceneContext(IEnumerable<Type> installers)
         {

@@ -224,7 +224,8 @@ namespace LORNEREX.Runtime.BehaviourEditor
                 ? null
                 : _iconsProvider.GetModuleIcon(_eventModule);
 
-            var modules = _variantsProvider.GetEventsModules()
+            // With "General", the Entry and Exit events this panel handles as GeneralModule.
+            var modules = _variantsProvider.GetEventsModules(true)
                 .Select(tuple => (tuple.name, Translator.GetModuleTranslation(tuple.name), tuple.icon));
             _moduleSelection.Init(Translator.Get("PanelAddModule.ChooseModule"), modules, _eventModule,
                 Translator.GetModuleTranslation(_eventModule), spawnerIcon, OnEventModuleSelected);

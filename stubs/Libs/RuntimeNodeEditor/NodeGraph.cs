@@ -233,8 +233,9 @@ namespace RuntimeNodeEditor
         }
 
         /// <summary>
-        /// Ends a connection drag: over another node (its socket, or its panel) the two are connected
-        /// (OnSocketConnect is raised); over nothing OnDragCancelled is raised.
+        /// Ends a connection drag: over a node (its socket, or its panel; the node it started from too,
+        /// whose refusal is the game's) the two are connected (OnSocketConnect is raised); over
+        /// nothing OnDragCancelled is raised.
         /// </summary>
         public void OnDragEnd(PointerEventData eventData)
         {
@@ -242,7 +243,7 @@ namespace RuntimeNodeEditor
             if (from == null) return;
             CancelConnecting();
 
-            Node target = eventData != null ? FindTargetNode(eventData, from.OwnerNode) : null;
+            Node target = eventData != null ? FindTargetNode(eventData, null) : null;
             if (target == null)
             {
                 Signal?.InvokeDragCancelled();

@@ -104,11 +104,26 @@ namespace UnityEngine
             Component.s_Constructing = this;
             Component c;
             try { c = (Component)Activator.CreateInstance(type, true); }
+            catch (MissingMethodException) { c = ConstructWithoutOwnConstructor(type); }
             catch (System.Reflection.TargetInvocationException e) { throw e.InnerException ?? e; }
             finally { Component.s_Constructing = prev; }
             c.m_GameObject = this;
             m_Components.Add(c);
             Lifecycle.Register(c);
+            return c;
+        }
+
+        // A script whose class declares only constructors with parameters (Enemy): Unity makes it without running one of
+        // them; the base classes' parameterless constructors still set the engine's fields.
+        static Component ConstructWithoutOwnConstructor(Type type)
+        {
+            var c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            for (var t = type.BaseType; t != null; t = t.BaseType)
+            {
+                var ctor = t.GetConstructor(flags, null, Type.EmptyTypes, null);
+                if (ctor != null) { ctor.Invoke(c, null); break; }
+            }
             return c;
         }
 

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
@@ -159,9 +160,12 @@ namespace UnityEngine.StandIn
                 if (f.DeclaringType.Assembly == TypeHelper.StubAssembly) continue;
                 var cur = f.GetValue(target);
                 var ft = f.FieldType;
+                if (cur == null && Data.IsSetNull(target, TypeHelper.CleanName(f.Name))) continue;
                 if (cur != null)
                 {
-                    if (depth < 4 && TypeHelper.IsUnitySerializableClass(cur.GetType())) FillObject(cur, owner, depth + 1);
+                    if (depth < 8 && TypeHelper.IsUnitySerializableClass(cur.GetType())) FillObject(cur, owner, depth + 1);
+                    else if (depth < 8 && cur is IList items && TypeHelper.ElementType(ft) is Type et && TypeHelper.IsUnitySerializableClass(et))
+                        foreach (var item in items) if (item != null) FillObject(item, owner, depth + 1);
                     continue;
                 }
                 object v = null;
@@ -171,7 +175,7 @@ namespace UnityEngine.StandIn
                     else if (TypeHelper.ElementType(ft) != null) v = ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft);
                     else if (typeof(UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract) v = TypeHelper.New(ft);
                     else if (typeof(Object).IsAssignableFrom(ft)) v = Reference(ft, TypeHelper.CleanName(f.Name), owner);
-                    else if (depth < 4 && TypeHelper.IsUnitySerializableClass(ft))
+                    else if (depth < 8 && TypeHelper.IsUnitySerializableClass(ft))
                     {
                         v = TypeHelper.New(ft);
                         FillObject(v, owner, depth + 1);
@@ -215,9 +219,17 @@ namespace UnityEngine.StandIn
 
     // Stand-in only: sets an object's serialized fields from JSON (what Unity does when it loads a scene, prefab or asset).
     // A UnityEngine.Object field may be written as a Resources path of another data file, as the name of a type (a shared
-    // placeholder of it), or as an object {"$type": "...", fields...} (a new asset of that type with those fields).
+    // placeholder of it), or as an object {"$type": "...", fields...} (a new asset of that type with those fields; in a
+    // component's field, unless the field names a prefab, a new child object of the component's GameObject instead).
+    // A component's data may also hold "$components" (more components on its GameObject) and "$children" (child objects),
+    // each an object {"$type": "...", fields...}: how a prefab or scene object is a tree. A field written "." or "./A/B" refers to
+    // the component's own GameObject or an object of its tree; an object with "$active": false starts inactive; "$layer" and
+    // "$position" set its GameObject's layer (by name) and local position. A field written null stays null (no placeholder).
+    // The stand-in's own components (colliders, agents...) take their public settable properties as fields.
     public static class Data
     {
+        [ThreadStatic] static Component s_Owner;
+
         static readonly JsonSerializer s_Serializer = JsonSerializer.Create(new JsonSerializerSettings
         {
             ContractResolver = new UnityContractResolver(),
@@ -232,12 +244,18 @@ namespace UnityEngine.StandIn
             var before = Snapshot(target);
             var copy = (JObject)json.DeepClone();
             copy.Remove("$type");
+            var owner = target as Component;
+            if (owner != null) AddParts(owner, copy);
             if (copy.TryGetValue("name", out var n) && target is Object uo && TypeHelper.SerializedFields(target.GetType()).All(f => TypeHelper.CleanName(f.Name) != "name"))
             {
                 uo.name = (string)n;
                 copy.Remove("name");
             }
-            using (var reader = copy.CreateReader()) s_Serializer.Populate(reader, target);
+            foreach (var nul in copy.Properties().Where(p => p.Value.Type == JTokenType.Null)) s_Nulls.GetOrCreateValue(target).Add(nul.Name);
+            var prevOwner = s_Owner;
+            s_Owner = owner;
+            try { using (var reader = copy.CreateReader()) s_Serializer.Populate(reader, target); }
+            finally { s_Owner = prevOwner; }
             foreach (var (f, old) in before)
                 if (old is Object o && Object.Alive(o) && !ReferenceEquals(f.GetValue(target), old))
                 {
@@ -245,11 +263,51 @@ namespace UnityEngine.StandIn
                     if (go != null && go.m_IsPlaceholder) Object.DestroyImmediate(go);
                 }
         }
+        // "$components" go on the owner's GameObject (before its fields are read, so unset references find them), "$children" under it.
+        static void AddParts(Component owner, JObject json)
+        {
+            var go = owner.gameObject;
+            if (json["$layer"] is JValue layer) { json.Remove("$layer"); go.layer = LayerMask.NameToLayer((string)layer); }
+            if (json["$position"] is JObject position) { json.Remove("$position"); go.transform.localPosition = position.ToObject<Vector3>(); }
+            if (json["$active"] is JValue active) { json.Remove("$active"); go.SetActive((bool)active); }
+            var added = json["$components"] is JArray components ? AddComponents(go, components).ToList() : new List<(Component, JObject)>();
+            json.Remove("$components");
+            if (json["$children"] is JArray children)
+            {
+                json.Remove("$children");
+                foreach (var part in children.OfType<JObject>())
+                    CreateFromJson(part, typeof(Object), (string)part["name"] ?? (string)part["$type"], "$children of " + owner.name, owner);
+            }
+            foreach (var (c, part) in added) Populate(c, part);
+            foreach (var (c, _) in added) Placeholders.FillComponent(c);
+        }
+
+        // Each "$components" entry's component (an existing one of that type is reused), added before any is filled, so their
+        // unset references find each other.
+        static IEnumerable<(Component, JObject)> AddComponents(GameObject go, JArray components)
+        {
+            foreach (var part in components.OfType<JObject>())
+            {
+                var t = TypeHelper.Find((string)part["$type"]);
+                if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError($"Data: unknown component '{part["$type"]}' on {go.name}."); continue; }
+                var prev = Placeholders.s_Suppress;
+                Placeholders.s_Suppress = true;
+                try { yield return (go.GetComponent(t) ?? go.AddComponent(t), part); } finally { Placeholders.s_Suppress = prev; }
+            }
+        }
+
+        // Fields a data file sets to null stay null (no placeholder).
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> s_Nulls = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
+        internal static bool IsSetNull(object target, string field) => s_Nulls.TryGetValue(target, out var set) && set.Contains(field);
+
+
         static List<(FieldInfo, object)> Snapshot(object target) =>
             TypeHelper.SerializedFields(target.GetType()).Where(f => typeof(Object).IsAssignableFrom(f.FieldType)).Select(f => (f, f.GetValue(target))).ToList();
 
         // A new asset from a data object: the "$type" in it, else the asked type.
-        internal static Object CreateFromJson(JObject json, Type want, string name, string where)
+        // With a parent, a component's new GameObject is made under the parent's (before its fields are read, so its unset
+        // references find the parent's components).
+        internal static Object CreateFromJson(JObject json, Type want, string name, string where, Component parent = null)
         {
             var typeName = (string)json["$type"];
             var t = typeName != null ? TypeHelper.Find(typeName) : want;
@@ -260,11 +318,22 @@ namespace UnityEngine.StandIn
             if (typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject))
             {
                 var go = GameObject.CreateAsset(name);
+                if (json["$active"]?.Type == JTokenType.Boolean && !(bool)json["$active"]) go.m_ActiveSelf = false;
+                if (parent != null)
+                {
+                    go.m_IsAssetRoot = false;
+                    go.transform.SetParent(parent.transform, false);
+                }
                 if (t == typeof(GameObject)) return go;
                 var prev = Placeholders.s_Suppress;
                 Placeholders.s_Suppress = true;
                 Component c;
-                try { c = go.AddComponent(t); } finally { Placeholders.s_Suppress = prev; }
+                try
+                {
+                    if (json["$components"] is JArray components) AddComponents(go, components).ToList();
+                    c = go.AddComponent(t);
+                }
+                finally { Placeholders.s_Suppress = prev; }
                 Populate(c, json);
                 Placeholders.FillComponent(c);
                 result = c;
@@ -288,6 +357,7 @@ namespace UnityEngine.StandIn
         static Object Resolve(string s, Type want)
         {
             if (string.IsNullOrEmpty(s)) return null;
+            if ((s == "." || s.StartsWith("./")) && s_Owner != null) return Local(s_Owner, s.Substring(1), want);
             var file = Path.Combine(Resources.RootDirectory, s.Replace('\\', '/').Trim('/') + ".json");
             if (File.Exists(file)) return Resources.Load(s, want);
             var t = TypeHelper.Find(s);
@@ -300,6 +370,17 @@ namespace UnityEngine.StandIn
             return Placeholders.Shared(want);
         }
 
+        // "." is the component's own GameObject, "./A/B" an object of its tree (made by "$children"): a reference inside a prefab.
+        static Object Local(Component owner, string path, Type want)
+        {
+            var t = path.Trim('/').Length == 0 ? owner.transform : owner.transform.Find(path.Trim('/'));
+            if (t == null) { Debug.LogWarning($"Data: no '.{path}' under {owner.name}."); return null; }
+            var go = t.gameObject;
+            if (want == typeof(GameObject) || want == typeof(Object)) return go;
+            if (want == typeof(RectTransform) && !(go.transform is RectTransform)) go.AddComponent<RectTransform>();
+            return go.GetComponent(want) ?? (want.IsAbstract || typeof(Transform).IsAssignableFrom(want) ? null : go.AddComponent(want));
+        }
+
         sealed class ObjectRefConverter : JsonConverter
         {
             public override bool CanConvert(Type t) => typeof(Object).IsAssignableFrom(t);
@@ -307,12 +388,16 @@ namespace UnityEngine.StandIn
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
             public override object ReadJson(JsonReader reader, Type t, object existing, JsonSerializer serializer)
             {
+                var path = reader.Path;
                 var token = JToken.Load(reader);
                 switch (token.Type)
                 {
                     case JTokenType.String: return Resolve((string)token, t);
                     case JTokenType.Object:
-                        var o = CreateFromJson((JObject)token, t, t.Name, "an inline object");
+                        var field = Regex.Replace(path, @"\[\d+\]$", "");
+                        field = field.Substring(field.LastIndexOf('.') + 1);
+                        var owner = field.ToLowerInvariant().Contains("pref") ? null : s_Owner;
+                        var o = CreateFromJson((JObject)token, t, owner != null && token["name"] == null ? field : t.Name, "an inline object", owner);
                         return t == typeof(GameObject) && o is Component c ? c.gameObject : o;
                     default: return null;
                 }
@@ -322,8 +407,13 @@ namespace UnityEngine.StandIn
         sealed class UnityContractResolver : DefaultContractResolver
         {
             static bool UnityRules(Type t) => typeof(Object).IsAssignableFrom(t) || TypeHelper.IsUnitySerializableClass(t);
+            // Unity's own components (the stand-in's) serialize their settings: here their public settable properties.
             protected override List<MemberInfo> GetSerializableMembers(Type t) =>
-                UnityRules(t) ? TypeHelper.SerializedFields(t).Cast<MemberInfo>().ToList() : base.GetSerializableMembers(t);
+                !UnityRules(t) ? base.GetSerializableMembers(t)
+                : t.Assembly == TypeHelper.StubAssembly && typeof(Component).IsAssignableFrom(t)
+                    ? TypeHelper.SerializedFields(t).Cast<MemberInfo>().Concat(t.GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                        .Where(p => p.SetMethod?.IsPublic == true && p.GetIndexParameters().Length == 0)).ToList()
+                    : TypeHelper.SerializedFields(t).Cast<MemberInfo>().ToList();
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization ms)
             {
                 var p = base.CreateProperty(member, ms);

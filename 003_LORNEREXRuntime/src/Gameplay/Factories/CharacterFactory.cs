@@ -68,6 +68,8 @@ namespace LORNEREX.Runtime.Gameplay.Factories
             TCharacter unit = _container.InstantiatePrefabForComponent<TCharacter>(config.Character, position, rotation, null);
 
             unit.Config = config;
+            // The unit's id keys its wave statistics (no dots: the statistics split keys on them).
+            unit.Id = NanoidDotNet.Nanoid.Generate("0123456789abcdefghijklmnopqrstuvwxyz", 10);
             unit.Health.Init(config.MaxHP, config.Defence);
             unit.PlayerMovement.Init(config.Speed, config.RotationSpeed);
             unit.WeaponBase.Init(config.Damage, config.FireRate);

@@ -80,8 +80,8 @@ namespace LORNEREX.Runtime.Infrastructure.DataService
 
         /// <summary>
         /// Parses the prefs XML with a regex, matching the name, type and value of each pref.
-        /// Strings are Base64-encoded UTF-8 text; ints and floats are parsed directly. Other types
-        /// are skipped.
+        /// Strings are Base64-encoded UTF-8 text; ints and floats (with a dot, whatever the culture)
+        /// are parsed directly. Other types are skipped.
         /// </summary>
         private static void MigrateLinuxPrefs()
         {
@@ -101,7 +101,9 @@ namespace LORNEREX.Runtime.Infrastructure.DataService
                 File.Delete(newPrefsPath);
             }
 
-            // The overwrite flag lets the copy replace an existing new prefs file.
+            // The overwrite flag lets the copy replace an existing new prefs file; the new prefs
+            // folder may not exist yet.
+            Directory.CreateDirectory(newPath);
             File.Copy(oldPrefsPath, newPrefsPath, true);
 
             string prefsContent = File.ReadAllText(newPrefsPath);
@@ -122,7 +124,7 @@ namespace LORNEREX.Runtime.Infrastructure.DataService
                         PlayerPrefs.SetString(match.Groups[1].Value, Encoding.UTF8.GetString(Convert.FromBase64String(match.Groups[3].Value)));
                         break;
                     case "float":
-                        PlayerPrefs.SetFloat(match.Groups[1].Value, Convert.ToSingle(match.Groups[3].Value));
+                        PlayerPrefs.SetFloat(match.Groups[1].Value, Convert.ToSingle(match.Groups[3].Value, CultureInfo.InvariantCulture));
                         break;
                 }
             }

@@ -38,6 +38,8 @@ namespace LORNEREX.Runtime.StateMachine.FsmConvertor
             // Transitions are looked up only among the edges of this top-level graph, including
             // those for states nested in groups.
             _graph = root.Element(_xmlNames.GraphName);
+            // A document without an entry point must not take the previous document's one.
+            _enterPointId = null;
             var stateMachine = CreateHsmData(_graph);
             var schemeName = root.Attribute(_xmlNames.SchemeName)?.Value;
             stateMachine.Name = schemeName;

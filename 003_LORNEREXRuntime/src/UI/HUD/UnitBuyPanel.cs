@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using LORNEREX.Runtime.BehaviourEditor;
 using LORNEREX.Runtime.Extensions;
 using LORNEREX.Runtime.Gameplay.Logic;
@@ -6,6 +7,7 @@ using LORNEREX.Runtime.Gameplay.Logic.Characters.Configs;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence;
 using LORNEREX.Runtime.Gameplay.Saves;
 using LORNEREX.Runtime.Gameplay.Services;
+using LORNEREX.Runtime.Infrastructure.Services;
 using LORNEREX.Runtime.Music.Services;
 using LORNEREX.Runtime.Sounds;
 using LORNEREX.Runtime.UI.Services;
@@ -37,10 +39,12 @@ namespace LORNEREX.Runtime.UI.HUD
       private LevelGrid _levelGrid;
       private BattleState _battleState;
       private ISoundService _soundService;
+      private IStaticDataService _staticDataService;
 
       [Inject]
-      public void Construct(UnitPlacement unitPlacement, SavesService savesService, IUnitSelectionController unitSelection, LevelGrid levelGrid, BattleState battleState, ISoundService soundService)
+      public void Construct(UnitPlacement unitPlacement, SavesService savesService, IUnitSelectionController unitSelection, LevelGrid levelGrid, BattleState battleState, ISoundService soundService, IStaticDataService staticDataService)
       {
+         _staticDataService = staticDataService;
          _unitPlacement = unitPlacement;
          _savesService = savesService;
          _unitSelection = unitSelection;
@@ -51,6 +55,11 @@ namespace LORNEREX.Runtime.UI.HUD
 
       protected override void Init()
       {
+         // Each button sells the first level of one unit type, in the order of the types.
+         List<PlayerUnitConfig> configs = _staticDataService.GetUnitConfigs().Where(config => config.Level == 1).OrderBy(config => config.PlayerUnitType).ToList();
+         for (int i = 0; i < _buttons.Count && i < configs.Count; i++)
+            _buttons[i].Init(configs[i]);
+
          _unitDefaultPanel.Hide();
          Show();
       }

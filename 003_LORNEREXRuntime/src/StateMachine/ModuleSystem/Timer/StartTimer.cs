@@ -25,8 +25,8 @@ namespace LORNEREX.Runtime.StateMachine.ModuleSystem.Timer
         {
             IsDone = true;
 
-            // float.Parse uses the current culture and throws on text that is not a number.
-            var t = float.Parse(time);
+            // Either decimal separator, as typed in the editor; the game runs under the "ru" culture.
+            var t = ParseParametersHelper.ParseFloatParameter(time);
             _timeVariable.Start(t);
         }
     }

@@ -1,0 +1,71 @@
+using System.Linq;
+using Game.Tests.Level;
+using Host;
+using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
+using LORNEREX.Runtime.Gameplay.Saves;
+using LORNEREX.Runtime.Infrastructure.AssetManagement;
+using LORNEREX.Runtime.UI.Windows.MainMenu;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.DebugTools
+{
+    public class DebugToolsTests : LevelTest
+    {
+        /// <summary>Presses an overlay button (a panel's tab or one of its actions) in the next GUI pass.</summary>
+        private static void Press(string label)
+        {
+            GUILayout.QueueClick(label);
+            Frames(1);
+            Frames(1);
+        }
+
+        [Fact]
+        public void The_menu_overlay_lists_its_panels_and_levels_unlocks_every_level()
+        {
+            var log = new System.Collections.Generic.List<string>();
+            System.Action<LogType, string> logged = (_, message) => { lock (log) log.Add(message); };
+            UnityEngine.Debug.Logged += logged;
+            BackendStandIn.EnsureStarted();
+            GameHost.Start(AssetName.Scene.MainMenu);
+            WaitUntil(() => Object.FindObjectOfType<GameLobbyWindow>() != null);
+            Frames(1);
+            UnityEngine.Debug.Logged -= logged;
+            Assert.Contains(log, message => message.Contains("[LunarConsole] Debug console opened"));
+            foreach (var name in new[] { "Panels", "Levels", "Rating", "Achievement", "SaveData", "Server", "Notification", "Tutorial" })
+            {
+                Assert.Contains(name, GUILayout.DrawnButtons);
+            }
+
+            var scene = Object.FindObjectOfType<Zenject.SceneContext>().Container;
+            GUILayout.QueueClick("Unlock all levels");
+            scene.ResolveAll<BRAMENEX.DebugSystem.IDebugPanel>().Single(p => p.Name == "Levels").Draw();
+
+            var saves = scene.Resolve<SavesService>();
+            Assert.All(saves.PlayerInfo.UnlockedLevels, Assert.True);
+        }
+
+        [Fact]
+        public void The_level_overlay_lists_its_panels_and_the_cheats_change_honey_and_waves()
+        {
+            StartLevel();
+            CloseTutorials();
+            foreach (var name in new[] { "Cheats", "GraphEditor", "Rating", "WaveStats", "Tutorial" })
+            {
+                Assert.Contains(name, GUILayout.DrawnButtons);
+            }
+            Assert.DoesNotContain("Levels", GUILayout.DrawnButtons);
+
+            Press("Cheats");
+            uint honey = Honey;
+            Press("+100");
+            Assert.Equal(honey + 100, Honey);
+            Press("-1000");
+            Assert.Equal(honey + 100, Honey);
+
+            int wave = Scene.Resolve<IWaveController>().Wave;
+            Press("Next wave");
+            Assert.Equal(wave + 1, Scene.Resolve<IWaveController>().Wave);
+        }
+    }
+}
