@@ -94,6 +94,7 @@ namespace Game.Tests.Level
             Assert.Equal(10, Scene.Resolve<PlayerBase>().BaseHealth);
             Assert.Equal(honey + reward, Honey);
             Assert.Equal(1, Scene.Resolve<IWaveController>().Wave);
+            Assert.True(Scene.Resolve<IAchievementService>().IsUnlocked(AchievementId.Defender1));
         }
 
         [Fact]

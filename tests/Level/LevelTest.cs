@@ -25,7 +25,7 @@ namespace Game.Tests.Level
     {
         /// <summary>
         /// The game's async void handlers (match results are sent from one) run as on Unity's main thread: not
-        /// awaited by the test framework, and an exception they end with is logged. Set by the test method itself.
+        /// awaited by the test framework, and an exception they end with is logged. Set on the test's own thread.
         /// </summary>
         private static void UseMainThreadContext() => System.Threading.SynchronizationContext.SetSynchronizationContext(new LoggingContext());
 
@@ -47,18 +47,16 @@ namespace Game.Tests.Level
         protected uint Honey => Saves.GameInfo.Honey.Amount;
 
         /// <summary>Boots the start scene (the level) and runs frames until the battle is set up.</summary>
-        protected void StartLevel(string scene = null)
+        protected void StartLevel()
         {
-            UseMainThreadContext();
             BackendStandIn.EnsureStarted();
-            GameHost.Start(scene ?? AssetName.Scene.StartLevel);
+            GameHost.Start(AssetName.Scene.StartLevel);
             WaitForBattle();
         }
 
         /// <summary>Boots to the main menu, picks the bear in the lobby and presses the lobby's button of the level.</summary>
         protected void StartFromLobby(BearID bear, int level)
         {
-            UseMainThreadContext();
             BackendStandIn.EnsureStarted();
             GameHost.Start(AssetName.Scene.MainMenu);
             GameLobbyWindow lobby = null;
@@ -72,6 +70,7 @@ namespace Game.Tests.Level
         /// <summary>Runs frames until a level scene's battle has been set up (after a boot or a scene load).</summary>
         protected void WaitForBattle()
         {
+            UseMainThreadContext();
             bool ready = false;
             IBattle battle = null;
             EngineLoop.RunUntil(() =>

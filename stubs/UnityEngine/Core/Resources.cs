@@ -300,7 +300,6 @@ namespace UnityEngine.StandIn
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> s_Nulls = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
         internal static bool IsSetNull(object target, string field) => s_Nulls.TryGetValue(target, out var set) && set.Contains(field);
 
-
         static List<(FieldInfo, object)> Snapshot(object target) =>
             TypeHelper.SerializedFields(target.GetType()).Where(f => typeof(Object).IsAssignableFrom(f.FieldType)).Select(f => (f, f.GetValue(target))).ToList();
 
