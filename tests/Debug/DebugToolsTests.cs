@@ -29,7 +29,7 @@ namespace Game.Tests.DebugTools
             BackendStandIn.EnsureStarted();
             GameHost.Start(AssetName.Scene.MainMenu);
             WaitUntil(() => Object.FindObjectOfType<GameLobbyWindow>() != null);
-            Frames(1);
+            WaitUntil(() => GUILayout.DrawnButtons.Contains("Panels"), 5);
             UnityEngine.Debug.Logged -= logged;
             Assert.Contains(log, message => message.Contains("[LunarConsole] Debug console opened"));
             foreach (var name in new[] { "Panels", "Levels", "Rating", "Achievement", "SaveData", "Server", "Notification", "Tutorial" })
