@@ -59,6 +59,9 @@ namespace Host
             typeof(EditorInstaller), typeof(TutorialServiceInstaller)
         };
 
+        /// <summary>The sandbox level's scene (its LevelSettings' MainSceneName): the level scene with the enemy placement HUD.</summary>
+        public const string PolygonScene = "Polygon";
+
         /// <summary>
         /// Registers the scenes, calls the runtime-initialize methods, builds the project context and
         /// loads the first scene, as Unity does when the player starts.
@@ -74,7 +77,8 @@ namespace Host
         private static void RegisterScenes()
         {
             SceneManager.RegisterSceneBuilder(AssetName.Scene.MainMenu, () => RunSceneContext(MainMenuInstallers));
-            SceneManager.RegisterSceneBuilder(AssetName.Scene.StartLevel, BuildLevelScene);
+            SceneManager.RegisterSceneBuilder(AssetName.Scene.StartLevel, () => BuildLevelScene(LevelInstallers));
+            SceneManager.RegisterSceneBuilder(PolygonScene, () => BuildLevelScene(LevelInstallers.Append(typeof(EnemyHUDInstaller))));
             foreach (var visuals in LevelVisualsScenes())
             {
                 SceneManager.RegisterSceneBuilder(visuals, () => { });
@@ -93,12 +97,12 @@ namespace Host
         /// The level scene: its camera looking down on the battlefield (the grid's 15x15 cells from the origin), and
         /// the installers, whose scene objects (grid, base, spawners, battlefield collider) come from their data.
         /// </summary>
-        private static void BuildLevelScene()
+        private static void BuildLevelScene(IEnumerable<Type> installers)
         {
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
             camera.transform.SetPositionAndRotation(new Vector3(7.5f, 20f, 7.5f), Quaternion.Euler(90f, 0f, 0f));
             camera.AddComponent<Camera>();
-            RunSceneContext(LevelInstallers);
+            RunSceneContext(installers);
         }
 
         private static void RunSceneContext(IEnumerable<Type> installers)

@@ -21,28 +21,29 @@ namespace Game.Tests.DebugTools
         }
 
         [Fact]
-        public void The_menu_overlay_lists_its_panels_and_levels_unlocks_every_level()
+        public void The_menu_overlay_lists_its_panels_and_levels_unlocks_every_level_and_loads_one()
         {
             var log = new System.Collections.Generic.List<string>();
             System.Action<LogType, string> logged = (_, message) => { lock (log) log.Add(message); };
             UnityEngine.Debug.Logged += logged;
-            BackendStandIn.EnsureStarted();
-            GameHost.Start(AssetName.Scene.MainMenu);
-            WaitUntil(() => Object.FindObjectOfType<GameLobbyWindow>() != null);
+            BootToLobby();
             WaitUntil(() => GUILayout.DrawnButtons.Contains("Panels"), 5);
             UnityEngine.Debug.Logged -= logged;
             Assert.Contains(log, message => message.Contains("[LunarConsole] Debug console opened"));
+            Assert.NotNull(LunarConsolePlugin.LunarConsole.instance);
             foreach (var name in new[] { "Panels", "Levels", "Rating", "Achievement", "SaveData", "Server", "Notification", "Tutorial" })
             {
                 Assert.Contains(name, GUILayout.DrawnButtons);
             }
 
-            var scene = Object.FindObjectOfType<Zenject.SceneContext>().Container;
-            GUILayout.QueueClick("Unlock all levels");
-            scene.ResolveAll<BRAMENEX.DebugSystem.IDebugPanel>().Single(p => p.Name == "Levels").Draw();
-
-            var saves = scene.Resolve<SavesService>();
+            var saves = Object.FindObjectOfType<Zenject.SceneContext>().Container.Resolve<SavesService>();
+            Press("Levels");
+            Press("Unlock all levels");
             Assert.All(saves.PlayerInfo.UnlockedLevels, Assert.True);
+
+            Press("Load");
+            WaitForBattle();
+            Assert.Equal(0, Scene.Resolve<IWaveController>().Level);
         }
 
         [Fact]

@@ -57,14 +57,21 @@ namespace Game.Tests.Level
         /// <summary>Boots to the main menu, picks the bear in the lobby and presses the lobby's button of the level.</summary>
         protected void StartFromLobby(BearID bear, int level)
         {
+            var lobby = BootToLobby();
+            lobby.GetComponentsInChildren<ButtonBearSelect>(true).Single(b => b.Type == bear).Toggle.isOn = true;
+            lobby.GetComponentsInChildren<LevelButton>(true)[level].Button.onClick.Invoke();
+            WaitForBattle();
+        }
+
+        /// <summary>Boots to the main menu and runs frames until the app is initialised and the lobby is open.</summary>
+        protected static GameLobbyWindow BootToLobby()
+        {
             BackendStandIn.EnsureStarted();
             GameHost.Start(AssetName.Scene.MainMenu);
             GameLobbyWindow lobby = null;
             WaitUntil(() => (lobby = UnityEngine.Object.FindObjectOfType<GameLobbyWindow>()) != null
                             && UnityEngine.Object.FindObjectOfType<SceneContext>().Container.Resolve<IWindowsService>().IsCurrent<GameLobbyWindow>());
-            lobby.GetComponentsInChildren<ButtonBearSelect>(true).Single(b => b.Type == bear).Toggle.isOn = true;
-            lobby.GetComponentsInChildren<LevelButton>(true)[level].Button.onClick.Invoke();
-            WaitForBattle();
+            return lobby;
         }
 
         /// <summary>Runs frames until a level scene's battle has been set up (after a boot or a scene load).</summary>
@@ -100,7 +107,7 @@ namespace Game.Tests.Level
             Release(cell);
         }
 
-        private void Release(Vector2Int cell)
+        protected void Release(Vector2Int cell)
         {
             Input.SetMousePosition(Camera.main.WorldToScreenPoint(Grid.GetWorldPos(cell)));
             Frames(2);

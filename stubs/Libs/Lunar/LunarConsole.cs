@@ -4,7 +4,7 @@ using UnityEngine;
 namespace LunarConsolePlugin
 {
     /// <summary>
-    /// The on-device debug console. Here it only reports that it opened; the game's log already goes to the console.
+    /// The on-device debug console, kept across scene loads. Here it only reports that it opened; the game's log already goes to the console.
     /// </summary>
     public class LunarConsole : MonoBehaviour
     {
@@ -14,6 +14,7 @@ namespace LunarConsolePlugin
         private void Awake()
         {
             instance = this;
+            DontDestroyOnLoad(gameObject);
             Debug.Log("[LunarConsole] Debug console opened");
         }
 

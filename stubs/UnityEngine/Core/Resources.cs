@@ -223,7 +223,7 @@ namespace UnityEngine.StandIn
     // component's field, unless the field names a prefab, a new child object of the component's GameObject instead).
     // A component's data may also hold "$components" (more components on its GameObject) and "$children" (child objects),
     // each an object {"$type": "...", fields...}: how a prefab or scene object is a tree. A field written "." or "./A/B" refers to
-    // the component's own GameObject or an object of its tree; an object with "$active": false starts inactive; "$layer" and
+    // the component's own GameObject or an object of its tree, "/Name" an object of the loaded scene; an object with "$active": false starts inactive; "$layer" and
     // "$position" set its GameObject's layer (by name) and local position. A field written null stays null (no placeholder).
     // The stand-in's own components (colliders, agents...) take their public settable properties as fields.
     public static class Data
@@ -357,6 +357,7 @@ namespace UnityEngine.StandIn
         {
             if (string.IsNullOrEmpty(s)) return null;
             if ((s == "." || s.StartsWith("./")) && s_Owner != null) return Local(s_Owner, s.Substring(1), want);
+            if (s.StartsWith("/")) return SceneObject(s.Substring(1), want);
             var file = Path.Combine(Resources.RootDirectory, s.Replace('\\', '/').Trim('/') + ".json");
             if (File.Exists(file)) return Resources.Load(s, want);
             var t = TypeHelper.Find(s);
@@ -378,6 +379,14 @@ namespace UnityEngine.StandIn
             if (want == typeof(GameObject) || want == typeof(Object)) return go;
             if (want == typeof(RectTransform) && !(go.transform is RectTransform)) go.AddComponent<RectTransform>();
             return go.GetComponent(want) ?? (want.IsAbstract || typeof(Transform).IsAssignableFrom(want) ? null : go.AddComponent(want));
+        }
+
+        // "/Name" is an object of the loaded scene (another scene object's reference), found by name as GameObject.Find does.
+        static Object SceneObject(string name, Type want)
+        {
+            var go = GameObject.Find(name);
+            if (go == null) { Debug.LogWarning($"Data: no scene object '/{name}'."); return null; }
+            return want == typeof(GameObject) || want == typeof(Object) ? go : go.GetComponent(want);
         }
 
         sealed class ObjectRefConverter : JsonConverter

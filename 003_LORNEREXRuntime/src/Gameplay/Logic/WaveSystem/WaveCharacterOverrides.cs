@@ -11,14 +11,14 @@ namespace LORNEREX.Runtime.Gameplay.Logic.WaveSystem
         /// <summary>
         /// Each override with no value keeps the enemy's base stat.
         /// </summary>
-        [SerializeField] public NullableValue<float> DamageToBaseOverride = null;
-        [SerializeField] public NullableValue<int> RewardOverride = null;
-        [SerializeField] public NullableValue<float> MaxHPOverride = null;
-        [SerializeField] public NullableValue<float> DefenceOverride = null;
-        [SerializeField] public NullableValue<float> SpeedOverride = null;
-        [SerializeField] public NullableValue<float> DamageOverride = null;
-        [SerializeField] public NullableValue<float> FireRateOverride = null;
-        [SerializeField] public NullableValue<float> AttackTimeOverride = null;
+        [SerializeField] public NullableValue<float> DamageToBaseOverride = new();
+        [SerializeField] public NullableValue<int> RewardOverride = new();
+        [SerializeField] public NullableValue<float> MaxHPOverride = new();
+        [SerializeField] public NullableValue<float> DefenceOverride = new();
+        [SerializeField] public NullableValue<float> SpeedOverride = new();
+        [SerializeField] public NullableValue<float> DamageOverride = new();
+        [SerializeField] public NullableValue<float> FireRateOverride = new();
+        [SerializeField] public NullableValue<float> AttackTimeOverride = new();
 
         /// <summary>
         /// Writes the overrides into the given data and returns the same object, so the caller's

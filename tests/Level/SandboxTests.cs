@@ -1,0 +1,100 @@
+using System.Linq;
+using Host;
+using LORNEREX.Runtime;
+using LORNEREX.Runtime.Gameplay.Factories;
+using LORNEREX.Runtime.Gameplay.Logic;
+using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
+using LORNEREX.Runtime.Gameplay.Logic.WaveSystem;
+using LORNEREX.Runtime.Infrastructure.AssetManagement;
+using LORNEREX.Runtime.UI.HUD;
+using LORNEREX.Runtime.UI.Windows.MainMenu;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests.Level
+{
+    /// <summary>The sandbox level (its own scene and HUD): the player places the wave's enemies and tunes it.</summary>
+    public class SandboxTests : LevelTest
+    {
+        private static readonly Vector2Int SpawnCell = new Vector2Int(7, 13);
+
+        private SubWaveInfo SubWave => Scene.Resolve<IWaveController>().WaveInfo.SubWaveList[0];
+        private EnemyUnitPlacement Placement => Scene.Resolve<EnemyUnitPlacement>();
+        private PolygonEnemySettingsPanel Settings => Control<PolygonEnemySettingsPanel>();
+
+        /// <summary>Unlocks every level from the menu's debug overlay and presses the lobby's sandbox button.</summary>
+        private void StartSandbox()
+        {
+            var lobby = BootToLobby();
+            GUILayout.QueueClick("Levels");
+            Frames(2);
+            GUILayout.QueueClick("Unlock all levels");
+            Frames(2);
+            lobby.GetComponentsInChildren<LevelButton>(true).Single(b => b.name == "Polygon").Button.onClick.Invoke();
+            WaitForBattle();
+            CloseTutorials();
+        }
+
+        /// <summary>Presses the HUD's enemy button, drags the preview over the cell and releases it there.</summary>
+        private void PlaceEnemy(int button, Vector2Int cell)
+        {
+            var buy = Control<EnemyUnitBuyPanel>().GetComponentsInChildren<BuyEnemyUnitButton>(true)[button];
+            ExecuteEvents.Execute(buy.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            Input.PressMouseButton(0);
+            Release(cell);
+        }
+
+        [Fact]
+        public void Enemies_placed_on_the_sandbox_grid_make_the_wave_the_panel_tunes()
+        {
+            StartSandbox();
+            Assert.Equal(GameHost.PolygonScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.False(Settings.gameObject.activeSelf);
+
+            Control<UnitMagazineSwitch>().Switch();
+            Assert.True(Settings.gameObject.activeSelf);
+            PlaceEnemy(1, SpawnCell);
+
+            var placed = Assert.Single(SubWave.CharactersList);
+            Assert.Equal((EnemyName.WaspDefault, 7, 13), (placed.Character, placed.PositionX, placed.PositionY));
+            var texts = Settings.GetComponentsInChildren<TMP_Text>(true);
+            Assert.Equal("4", texts.Single(t => t.name == "_unitHPText").text);
+
+            Settings.ToggleSubwaveInfinity(true);
+            Settings.SetSubwaveSpawnDelay(4.9f);
+            Assert.True(SubWave.IsInfinite);
+            Assert.Equal(4, SubWave.TimeToNextSubWave);
+            Assert.Equal("4/30", texts.Single(t => t.name == "_spawnDelayText").text);
+
+            StartWave();
+            Assert.True(RunUntil(() => Characters.Registry.AllEnemies.Count == 1, 5));
+            Assert.Equal(SpawnCell, Grid.GetGridPos(Characters.Registry.AllEnemies[0].transform.position));
+        }
+
+        [Fact]
+        public void A_preview_dropped_off_the_spawn_zone_is_dropped_or_goes_back_and_a_deleted_one_leaves_the_wave()
+        {
+            StartSandbox();
+            Control<UnitMagazineSwitch>().Switch();
+
+            PlaceEnemy(0, new Vector2Int(7, 2));
+            Assert.Empty(SubWave.CharactersList);
+            Assert.Null(Placement.LastSelectedUnit);
+
+            PlaceEnemy(0, SpawnCell);
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(Grid.GetWorldPos(SpawnCell)));
+            Input.PressMouseButton(0);
+            Frames(2);
+            Release(new Vector2Int(7, 2));
+            var back = Assert.Single(SubWave.CharactersList);
+            Assert.Equal((7, 13), (back.PositionX, back.PositionY));
+
+            Settings.DeleteEnemy();
+            Assert.Empty(SubWave.CharactersList);
+            Frames(1);
+            Assert.Null(Grid.GetObject(SpawnCell));
+        }
+    }
+}
