@@ -1,10 +1,8 @@
 using System.Linq;
-using System.Net.Http;
 using BRAMENEX.DebugSystem;
 using BRAMENEX.WindowsService;
 using CR.DataService;
 using Game.Tests.Level;
-using Host;
 using LORNEREX.Runtime;
 using LORNEREX.Runtime.BehaviourEditor;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Player;
@@ -52,14 +50,6 @@ namespace Game.Tests.DebugTools
             return value;
         }
 
-        private static JArray Activities(string token)
-        {
-            using var client = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Get, $"http://127.0.0.1:{BackendStandIn.Port}/activities");
-            request.Headers.TryAddWithoutValidation("Authorization", "Bearer " + token);
-            return JArray.Parse(client.Send(request).Content.ReadAsStringAsync().Result);
-        }
-
         [Fact]
         public void Menu_panels_save_send_activity_mark_the_notification_and_unlock_achievements()
         {
@@ -97,7 +87,7 @@ namespace Game.Tests.DebugTools
             requests.StoreActivityData("debug.sent");
             Press(server, "Send stored activity");
             Assert.True(WaitUntil(() => Drawn(server).Contains(("TextArea", "Send stored activity: Sent"))));
-            var sent = Activities(token).Select(a => (string)a["context_id"]).ToList();
+            var sent = JArray.Parse(SentActivities(token)).Select(a => (string)a["context_id"]).ToList();
             Assert.Contains("debug.sent", sent);
             Assert.DoesNotContain("debug.deleted", sent);
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using Game.Tests.Level;
-using Host;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
 using LORNEREX.Runtime.Gameplay.Saves;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
@@ -12,14 +11,6 @@ namespace Game.Tests.DebugTools
 {
     public class DebugToolsTests : LevelTest
     {
-        /// <summary>Presses an overlay button (a panel's tab or one of its actions) in the next GUI pass.</summary>
-        private static void Press(string label)
-        {
-            GUILayout.QueueClick(label);
-            Frames(1);
-            Frames(1);
-        }
-
         [Fact]
         public void The_menu_overlay_lists_its_panels_and_levels_unlocks_every_level_and_loads_one()
         {

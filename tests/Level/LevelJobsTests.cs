@@ -1,6 +1,4 @@
 using System.Linq;
-using System.Net.Http;
-using Host;
 using LORNEREX.Runtime.BehaviourEditor;
 using LORNEREX.Runtime.Core.CodeBase.Runtime.UI.Windows;
 using LORNEREX.Runtime.Gameplay.Logic;
@@ -194,14 +192,6 @@ namespace Game.Tests.Level
             Click(Windows.Get<GameStatisticResultWindow>(), "_continueButton");
             Assert.True(RunUntil(() => Object.FindObjectOfType<GameLobbyWindow>() != null, 20));
             Assert.Equal(AssetName.Scene.MainMenu, SceneManager.GetActiveScene().name);
-        }
-
-        private static string SentActivities(string token)
-        {
-            using var client = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Get, $"http://127.0.0.1:{BackendStandIn.Port}/activities");
-            request.Headers.TryAddWithoutValidation("Authorization", "Bearer " + token);
-            return client.Send(request).Content.ReadAsStringAsync().Result;
         }
     }
 }

@@ -99,9 +99,11 @@ namespace Game.Tests.Level
         protected T Control<T>() where T : Component => Hud.GetComponentsInChildren<T>(true).First();
 
         /// <summary>Presses the buy button, drags the unit over the cell and releases it there.</summary>
-        protected void BuyUnit(Vector2Int cell)
+        protected void BuyUnit(Vector2Int cell) => DragFrom(Control<BuyUnitButton>(), cell);
+
+        /// <summary>Presses the HUD button, drags what it picked up over the cell and releases it there.</summary>
+        protected void DragFrom(Component button, Vector2Int cell)
         {
-            var button = Control<BuyUnitButton>();
             ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
             Input.PressMouseButton(0);
             Release(cell);
@@ -167,6 +169,23 @@ namespace Game.Tests.Level
             bool ended = RunUntil(() => { CloseTutorials(); return !Battle.IsDefence; }, 120);
             Frames(5);
             return ended;
+        }
+
+        /// <summary>Presses a debug overlay button (a panel's tab or one of its actions) in the next GUI pass.</summary>
+        protected static void Press(string label)
+        {
+            GUILayout.QueueClick(label);
+            Frames(1);
+            Frames(1);
+        }
+
+        /// <summary>The activities the backend stand-in was sent by the user with this token, as JSON.</summary>
+        protected static string SentActivities(string token)
+        {
+            using var client = new System.Net.Http.HttpClient();
+            var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, $"http://127.0.0.1:{BackendStandIn.Port}/activities");
+            request.Headers.TryAddWithoutValidation("Authorization", "Bearer " + token);
+            return client.Send(request).Content.ReadAsStringAsync().Result;
         }
 
         protected static void Click(Component root, string button) =>

@@ -10,7 +10,6 @@ using LORNEREX.Runtime.UI.HUD;
 using LORNEREX.Runtime.UI.Windows.MainMenu;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests.Level
@@ -28,10 +27,8 @@ namespace Game.Tests.Level
         private void StartSandbox()
         {
             var lobby = BootToLobby();
-            GUILayout.QueueClick("Levels");
-            Frames(2);
-            GUILayout.QueueClick("Unlock all levels");
-            Frames(2);
+            Press("Levels");
+            Press("Unlock all levels");
             lobby.GetComponentsInChildren<LevelButton>(true).Single(b => b.name == "Polygon").Button.onClick.Invoke();
             WaitForBattle();
             CloseTutorials();
@@ -40,10 +37,7 @@ namespace Game.Tests.Level
         /// <summary>Presses the HUD's enemy button, drags the preview over the cell and releases it there.</summary>
         private void PlaceEnemy(int button, Vector2Int cell)
         {
-            var buy = Control<EnemyUnitBuyPanel>().GetComponentsInChildren<BuyEnemyUnitButton>(true)[button];
-            ExecuteEvents.Execute(buy.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
-            Input.PressMouseButton(0);
-            Release(cell);
+            DragFrom(Control<EnemyUnitBuyPanel>().GetComponentsInChildren<BuyEnemyUnitButton>(true)[button], cell);
         }
 
         [Fact]
