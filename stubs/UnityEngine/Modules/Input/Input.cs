@@ -99,6 +99,9 @@ namespace UnityEngine
         /// <summary>Clears every key, button, axis, scroll and touch (also usable by tests between cases).</summary>
         public static void ResetInputAxes()
         {
+            // A press or release already looked up (or read in a frame of the same number before a reset) ends too.
+            foreach (var e in Downs.Values) e.Clear();
+            foreach (var e in Ups.Values) e.Clear();
             Held.Clear(); Downs.Clear(); Ups.Clear(); Axes.Clear(); PendingTouches.Clear();
             TouchFrame.Clear(); ScrollFrame.Clear(); _scroll = Vector2.zero;
         }
