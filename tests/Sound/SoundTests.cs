@@ -12,6 +12,9 @@ using LORNEREX.Runtime.Music.Mixers;
 using LORNEREX.Runtime.Music.Providers;
 using LORNEREX.Runtime.Sounds;
 using LORNEREX.Runtime.UI.Windows.MainMenu;
+using LORNEREX.Runtime.UI.HUD;
+using LORNEREX.Runtime.BehaviourEditor;
+using LORNEREX.Runtime.TutorialSystem;
 using UnityEngine;
 using Zenject;
 using Xunit;
@@ -31,7 +34,7 @@ namespace Game.Tests.Sound
         }
 
         [Fact]
-        public void The_theme_follows_menu_and_level_and_the_level_plays_its_ambient()
+        public void The_theme_follows_menu_level_and_editor_and_the_level_plays_its_ambient()
         {
             BackendStandIn.EnsureStarted();
             GameHost.Start(AssetName.Scene.MainMenu);
@@ -46,7 +49,25 @@ namespace Game.Tests.Sound
 
             Assert.True(RunUntil(() => Playing(SoundsID.Level), 5));
             Assert.False(Playing(SoundsID.MainMenu));
-            Assert.True(Playing(Scene.Resolve<IAmbientSceneProvider>().GetSceneAmbientSoundByLevel(Battle.LevelNumber)));
+            SoundsID ambient = Scene.Resolve<IAmbientSceneProvider>().GetSceneAmbientSoundByLevel(Battle.LevelNumber);
+            Assert.True(Playing(ambient));
+
+            // A player past the tutorial opens the editor from the unit's panel straight away.
+            foreach (ETutorialStep step in System.Enum.GetValues(typeof(ETutorialStep)))
+            {
+                Scene.Resolve<ITutorialController>().FinishStep(step);
+            }
+            CloseTutorials();
+            var cell = new Vector2Int(7, 2);
+            BuyUnit(cell);
+            Tap(cell);
+            Click(Hud.GetComponentInChildren<SelectionUnitPanel>(true), "_editorButton");
+            Assert.True(RunUntil(() => Playing(SoundsID.Editor), 5));
+            Assert.False(Playing(SoundsID.Level) || Playing(ambient));
+
+            Click(Windows.Get<WindowBehaviourEditor>(), "_backButton");
+            Assert.True(RunUntil(() => Playing(SoundsID.Level) && Playing(ambient), 5));
+            Assert.False(Playing(SoundsID.Editor));
         }
 
         [Fact]
