@@ -11,7 +11,6 @@ using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
 using LORNEREX.Runtime.StateMachine.Data;
-using LORNEREX.Runtime.TutorialSystem;
 using LORNEREX.Runtime.UI.HUD;
 using LORNEREX.Runtime.UI.Panels;
 using UnityEngine;
@@ -40,11 +39,7 @@ namespace Game.Tests.Editor
             BackendStandIn.EnsureStarted();
             BeforeStart();
             GameHost.Start(AssetName.Scene.StartLevel);
-            var tutorial = Object.FindObjectOfType<SceneContext>().Container.Resolve<ITutorialController>();
-            foreach (ETutorialStep step in System.Enum.GetValues(typeof(ETutorialStep)))
-            {
-                tutorial.FinishStep(step);
-            }
+            FinishTutorial(Object.FindObjectOfType<SceneContext>().Container);
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<UnitBuyPanel>() != null, 900));
             Frames(5);
             Level = Object.FindObjectOfType<SceneContext>().Container;

@@ -14,7 +14,6 @@ using LORNEREX.Runtime.Sounds;
 using LORNEREX.Runtime.UI.Windows.MainMenu;
 using LORNEREX.Runtime.UI.HUD;
 using LORNEREX.Runtime.BehaviourEditor;
-using LORNEREX.Runtime.TutorialSystem;
 using UnityEngine;
 using Zenject;
 using Xunit;
@@ -53,10 +52,7 @@ namespace Game.Tests.Sound
             Assert.True(Playing(ambient));
 
             // A player past the tutorial opens the editor from the unit's panel straight away.
-            foreach (ETutorialStep step in System.Enum.GetValues(typeof(ETutorialStep)))
-            {
-                Scene.Resolve<ITutorialController>().FinishStep(step);
-            }
+            FinishTutorial(Scene);
             CloseTutorials();
             var cell = new Vector2Int(7, 2);
             BuyUnit(cell);

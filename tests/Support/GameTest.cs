@@ -59,5 +59,15 @@ namespace Game.Tests
         }
 
         protected static void Frames(int count) => EngineLoop.RunFrames(count);
+
+        /// <summary>Marks every tutorial step finished, as for a player who has been through the tutorial.</summary>
+        protected static void FinishTutorial(DiContainer scene)
+        {
+            var tutorial = scene.Resolve<LORNEREX.Runtime.TutorialSystem.ITutorialController>();
+            foreach (LORNEREX.Runtime.TutorialSystem.ETutorialStep step in Enum.GetValues(typeof(LORNEREX.Runtime.TutorialSystem.ETutorialStep)))
+            {
+                tutorial.FinishStep(step);
+            }
+        }
     }
 }
