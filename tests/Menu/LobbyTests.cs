@@ -88,6 +88,7 @@ namespace Game.Tests.Menu
         {
             Click(Lobby, "_settingsButton");
             var settings = Windows.Get<SettingsWindow>();
+            Assert.Equal("Язык · Language · 语言", Child<TMP_Text>(settings, "LanguageTitle").text);
             var mixer = Get<IMixerService>();
             var translator = Get<ITranslator>();
 

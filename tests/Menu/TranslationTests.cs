@@ -10,6 +10,7 @@ using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
 using LORNEREX.Runtime.Gameplay.Services;
+using LORNEREX.Runtime.Infrastructure.AssetManagement;
 using LORNEREX.Runtime.Infrastructure.Services;
 using LORNEREX.Runtime.StateMachine.ModuleSystem;
 using LORNEREX.Runtime.TranslatorService;
@@ -25,20 +26,12 @@ namespace Game.Tests.Menu
     /// </summary>
     public class TranslationTests : LevelTest
     {
-        private readonly List<string> _missing = new List<string>();
-
-        public TranslationTests() => Debug.Logged += OnLogged;
+        private readonly MissingLog _missing = new MissingLog();
 
         public override void Dispose()
         {
-            Debug.Logged -= OnLogged;
+            _missing.Dispose();
             base.Dispose();
-        }
-
-        private void OnLogged(LogType type, string message)
-        {
-            if (message.Contains("Can't find") || message.Contains("not found"))
-                lock (_missing) _missing.Add(message);
         }
 
         [Fact]
@@ -50,7 +43,6 @@ namespace Game.Tests.Menu
             var data = Scene.Resolve<IStaticDataService>();
             var variants = Scene.Resolve<IActionVariantsProvider>();
             var genders = new[] { BearGender.Male, BearGender.Female };
-            _missing.Clear();
 
             foreach (var bear in data.Bears.Keys)
             foreach (var gender in genders)
@@ -86,10 +78,8 @@ namespace Game.Tests.Menu
             foreach (var config in data.GetUnitConfigs())
             {
                 var type = config.PlayerUnitType;
-                t.GetUnitDescription(type); t.GetUnitAbilityName(type); t.GetUnitAbilityDescription(type);
-                icons.Get(type.ToString()); icons.GetUnitAbilityIcon(type);
-                // An empty save name falls back to the default name with the unit's name in it.
-                Assert.Equal(t.Get("BehaviourEditor.DefaultBehaviourName").Replace("{UNITY_TYPE}", t.GetUnitName(type)), t.ValidateGraphName("", type));
+                t.GetUnitName(type); t.GetUnitDescription(type); t.GetUnitAbilityName(type); t.GetUnitAbilityDescription(type);
+                icons.Get(type.ToString()); icons.GetUnitAbilityIcon(type); t.ValidateGraphName("", type);
                 variants.PrepareInfoFor(Characters.CreatePlayerUnit<PlayerUnit>(config, Vector3.zero, Quaternion.identity));
                 foreach (var (module, _) in variants.GetEventsModules(true))
                 foreach (var (name, _) in variants.GetEventsForModule(module))
@@ -121,10 +111,56 @@ namespace Game.Tests.Menu
                 }
             }
 
-            Assert.True(_missing.Count == 0, string.Join("\n", _missing));
+            _missing.AssertEmpty();
         }
 
         private static void Parameters(ITranslator t, AbilityStaticDataBase ability) =>
             ability.ImportantSettings.ForEach(name => t.GetAbilityParameterName(name));
+    }
+
+    /// <summary>The level and the editor opened on a unit, a rule added and the scheme saved under an empty name.</summary>
+    public class EditorTranslationTests : Game.Tests.Editor.EditorTest
+    {
+        private readonly MissingLog _missing = new MissingLog();
+
+        public override void Dispose()
+        {
+            _missing.Dispose();
+            base.Dispose();
+        }
+
+        [Fact]
+        public void TheEditorFindsItsTextsAndIconsAndAnEmptySaveNameTakesTheDefault()
+        {
+            OpenEditor();
+            Click(Editor, "_createNodeButton");
+            AddRule("Scaner", "TargetAcquired", "Scaner", "FindRivalByIntegrity", "min");
+            Connect(Nodes[0], Nodes[1]);
+            ClickConnection(Connections.All.Single(link => link.ToNodeId == Nodes[1].Id));
+            Click(Editor, "_editButton");
+            Click(Panel<PanelConnectionEditor>(), "_applyButton");
+            SaveAs("");
+
+            Assert.Equal(new[] { "Программа Автобордер.graphml" }, Directory.GetFiles(SchemeSavesNames.SchemesDirectoryPath).Select(Path.GetFileName));
+            _missing.AssertEmpty();
+        }
+    }
+
+    /// <summary>Records what the translator and the icons provider log as missing (a missing term or icon).</summary>
+    internal sealed class MissingLog : IDisposable
+    {
+        public readonly List<string> Lines = new List<string>();
+
+        public MissingLog() => Debug.Logged += OnLogged;
+
+        public void Dispose() => Debug.Logged -= OnLogged;
+
+        private void OnLogged(LogType type, string message)
+        {
+            if (message.Contains("Can't find") || message.Contains("not found"))
+                lock (Lines) Lines.Add(message);
+        }
+
+        public void AssertEmpty() => Assert.True(Lines.Count == 0, string.Join("\n", Lines));
     }
 }
