@@ -107,7 +107,8 @@ namespace Game.Tests.Infrastructure
 
             bears.SelectBear(BearID.Programmer);
             Assert.Equal((3, 120, 150, 0.8f), (bears.Level, bears.Exp, bears.ExpForLevelUp, bears.ExpPercent));
-            Assert.Equal((1, 0, 0), (bears.GetInfo(BearID.Beekeeper).Level, bears.GetInfo(BearID.Beekeeper).Experience,
+            // No award names the Beekeeper's level: its need is the experience settings' level 1.
+            Assert.Equal((1, 0, 100), (bears.GetInfo(BearID.Beekeeper).Level, bears.GetInfo(BearID.Beekeeper).Experience,
                 bears.GetExpForLevelUp(BearID.Beekeeper)));
         }
 

@@ -92,7 +92,8 @@ namespace Game.Tests.Infrastructure
                 Container.BindInterfacesTo<TraditionsProvider>().AsSingle();
                 Container.BindInterfacesTo<ToolsProvider>().AsSingle();
                 Container.BindInterfacesTo<BearService>().AsSingle();
-                Container.Bind<ExperienceCalculator>().AsSingle();
+                Container.Bind<ExperienceCalculator>().AsSingle()
+                    .WithArguments(Resources.Load<BearExperienceSettings>("Settings/BearExperienceSettings"));
                 Container.BindInterfacesTo<Statistics>().AsSingle();
                 Container.BindInterfacesTo<AppVersionProvider>().AsSingle();
             }

@@ -129,9 +129,12 @@ namespace LORNEREX.Runtime.Meta
                     BearID bearID = (BearID)rawID;
                     int exp = model.Scores;
                     int level = model.RewardLevel;
+                    int previousLevel = _data.Infos[bearID].Level;
 
                     _data.Infos[bearID].Experience = exp;
                     _data.Infos[bearID].Level = level;
+                    if (level > previousLevel)
+                        OnBearLevelUp?.Invoke(bearID);
                 }
             }
             _dataService.Save(_dataKey, _data);

@@ -48,12 +48,14 @@ namespace LORNEREX.Runtime.Data.Experience
     public class ExperienceCalculator
     {
         private readonly IBackendRequestsWrapper _requests;
+        private readonly BearExperienceSettings _settings;
         
         private Dictionary<BearID, Dictionary<int, float>> _requiredExp = new();
         
-        public ExperienceCalculator(IBackendRequestsWrapper requests)
+        public ExperienceCalculator(IBackendRequestsWrapper requests, BearExperienceSettings settings)
         {
             _requests = requests;
+            _settings = settings;
         }
         
         /// <summary>
@@ -92,8 +94,8 @@ namespace LORNEREX.Runtime.Data.Experience
         }
 
         /// <summary>
-        /// Returns 0 both for an unknown bear and for an unknown level, so callers cannot tell
-        /// these apart from a real zero.
+        /// A bear or level the server gave no award for takes the settings' experience for that
+        /// level; past the settings' levels it returns 0.
         /// </summary>
         public int GetExpForNextLevel(BearID bear, int currentLevel)
         {
@@ -103,9 +105,20 @@ namespace LORNEREX.Runtime.Data.Experience
                 if (levelMap.TryGetValue(currentLevel, out var reqScore))
                     return (int)reqScore;
                 else
-                    return 0; // Level-specific value not found
+                    return GetSettingsExp(currentLevel); // Level-specific value not found
             }
-            return 0; // Bear not found
+            return GetSettingsExp(currentLevel); // Bear not found
+        }
+
+        private int GetSettingsExp(int level)
+        {
+            foreach (LevelExperienceData data in _settings.LevelExperienceDatas)
+            {
+                if (data.Level == level)
+                    return data.NeededExperience;
+            }
+
+            return 0;
         }
     }
 }

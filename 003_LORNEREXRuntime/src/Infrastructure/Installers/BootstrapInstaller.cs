@@ -254,7 +254,8 @@ namespace LORNEREX.Runtime.Infrastructure.Installers
             
             Container
                 .Bind<ExperienceCalculator>()
-                .AsSingle();
+                .AsSingle()
+                .WithArguments(_experienceSettings);
             
             Container.Bind<AchievementRewardService>().AsSingle();
             Container.BindInterfacesTo<AchievementService>().AsSingle();

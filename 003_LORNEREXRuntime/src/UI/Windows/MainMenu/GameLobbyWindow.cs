@@ -495,7 +495,7 @@ namespace LORNEREX.Runtime.UI.Windows.MainMenu
 
                 if (currentItem < bearInfo.Tools.Count - 1)
                 {
-                    if (currentItem + totalItems >= _dividers.Count)
+                    while (currentItem + totalItems >= _dividers.Count)
                     {
                         _dividers.Add(Instantiate(_dividerPrototype, _abilitiesContainer));
                     }
