@@ -143,7 +143,7 @@ namespace Game.Tests.Infrastructure
 
             var builtIn = Load(ClosedPort);
             Assert.Equal(Resources.Load<TraditionsDatabase>("Settings/TraditionsDatabase").Traditions.Select(t => t.Name), builtIn.traditions);
-            Assert.Equal(new[] { "LED" }, builtIn.tools);
+            Assert.Equal(new[] { "LED", "Copter" }, builtIn.tools);
         }
 
         [Fact]
