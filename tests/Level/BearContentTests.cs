@@ -71,7 +71,7 @@ namespace Game.Tests.Level
         }
 
         [Fact]
-        public void A_wave_won_with_the_players_own_behaviour_gives_the_bear_the_copter_that_the_lobby_shows_and_the_next_level_flies()
+        public void A_wave_won_with_the_players_own_behaviour_gives_the_Beekeeper_the_copter_that_the_lobby_shows_and_the_next_level_flies_with_its_bear()
         {
             // The lobby opens with the Beekeeper's toggle on whichever bear is shown, and the bear toggles share no group:
             // as for a player, a first click turns it off and the second selects the Beekeeper.
@@ -107,6 +107,12 @@ namespace Game.Tests.Level
             Frames(2);
             Vector3 start = copter.transform.position;
             Assert.True(RunUntil(() => Vector3.Distance(copter.transform.position, start) > 1, 10), "the copter's AI flies it");
+
+            Control<UseBearAbilityButton>().GetComponent<Button>().onClick.Invoke();
+            BearView bear = Object.FindObjectOfType<BearView>();
+            Frames(2);
+            Vector3 entered = bear.transform.position;
+            Assert.True(RunUntil(() => Vector3.Distance(bear.transform.position, entered) > 1, 5), "the Beekeeper's bear goes after the enemies");
         }
 
         [Fact]
