@@ -1,23 +1,60 @@
-// Stand-in for Unity (Animation module): Animator (parameters and current state kept, no animation), AnimatorStateInfo, StateMachineBehaviour, RuntimeAnimatorController. Not the real engine.
+// Stand-in for Unity (Animation module): Animator (parameters and current state kept; a state's clip runs its length and calls its animation events, nothing is drawn), AnimatorStateInfo, StateMachineBehaviour, RuntimeAnimatorController, AnimationClip, AnimationEvent. Not the real engine.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
+using Newtonsoft.Json;
 
 namespace UnityEngine
 {
     public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
+    /// <summary>Stand-in: the controller is its states as its data writes them, {"states":[{"name":"Attack","trigger":"Attack",
+    /// "clip":{"length":0.5,"events":[{"time":0.2,"functionName":"OnAttack"}]}}]}: a state is entered by Play or by its trigger,
+    /// plays its clip once and returns to "Idle".</summary>
     public class RuntimeAnimatorController : Object
     {
-        public AnimationClip[] animationClips => Array.Empty<AnimationClip>();
+        [Serializable]
+        public class State
+        {
+            public string name;
+            public string trigger;
+            public AnimationClip clip;
+        }
+
+        [SerializeField, JsonProperty("states")] internal State[] m_States = Array.Empty<State>();
+
+        public AnimationClip[] animationClips => Array.ConvertAll(m_States ?? Array.Empty<State>(), s => s.clip);
+
+        internal State Find(Func<State, string> key, int hash)
+        {
+            foreach (var s in m_States ?? Array.Empty<State>())
+                if (!string.IsNullOrEmpty(key(s)) && Animator.StringToHash(key(s)) == hash) return s;
+            return null;
+        }
     }
 
     public class AnimationClip : Object
     {
-        public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
+        [SerializeField, JsonProperty("length")] float m_Length;
+        [SerializeField, JsonProperty("events")] AnimationEvent[] m_Events = Array.Empty<AnimationEvent>();
+
+        [JsonIgnore] public float length { get => m_Length; set => m_Length = value; }
+        [JsonIgnore] public float frameRate { get; set; } = 60f;
+        [JsonIgnore] public AnimationEvent[] events { get => (AnimationEvent[])(m_Events ?? Array.Empty<AnimationEvent>()).Clone(); set => m_Events = (AnimationEvent[])(value ?? Array.Empty<AnimationEvent>()).Clone(); }
+    }
+
+    /// <summary>A call of a method by name on the Animator's object when the clip reaches the time, with the parameter its type asks for.</summary>
+    [Serializable]
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter;
+        public float floatParameter;
+        public int intParameter;
+        public Object objectReferenceParameter;
     }
 
     public struct AnimatorStateInfo
@@ -52,8 +89,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps parameters and the current state; plays nothing. The state starts as "Idle" and changes on Play/CrossFade,
-    /// which call OnStateExit/OnStateEnter of the StateMachineBehaviours added with the stand-in AddStateBehaviour.
+    /// Keeps parameters and the current state; draws nothing. The state starts as "Idle" and changes on Play/CrossFade or a
+    /// trigger of the controller's states (each frame, after Update), whose clip runs its length calling its animation events on
+    /// this object's MonoBehaviours; changes call OnStateExit/OnStateEnter of the StateMachineBehaviours added with the stand-in AddStateBehaviour.
     /// Stand-in members for tests: AddStateBehaviour, IsTriggerSet, CurrentStateName, SendAnimationEvent.
     /// </summary>
     public class Animator : Behaviour
@@ -66,6 +104,8 @@ namespace UnityEngine
         readonly List<StateMachineBehaviour> _behaviours = new List<StateMachineBehaviour>();
         int _stateHash = StringToHash("Idle");
         float _stateStartTime;
+        RuntimeAnimatorController.State _playing;
+        float _clipTime;
 
         public AnimatorCullingMode cullingMode { get; set; } = AnimatorCullingMode.AlwaysAnimate;
         public AnimatorUpdateMode updateMode { get; set; }
@@ -105,7 +145,7 @@ namespace UnityEngine
         public void SetTrigger(int id) => _triggers.Add(id);
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => _triggers.Remove(id);
-        /// <summary>Stand-in: whether a trigger is set and not reset yet (triggers are never consumed, since nothing animates).</summary>
+        /// <summary>Stand-in: whether a trigger is set and not reset yet (a trigger is consumed when it enters a state of the controller).</summary>
         public bool IsTriggerSet(string name) => IsTriggerSet(StringToHash(name));
         public bool IsTriggerSet(int id) => _triggers.Contains(id);
 
@@ -128,8 +168,27 @@ namespace UnityEngine
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Play(stateName, layer);
         public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Play(stateHashName, layer);
 
-        public void Rebind() { _floats.Clear(); _ints.Clear(); _bools.Clear(); _triggers.Clear(); _stateHash = StringToHash("Idle"); }
-        public void Update(float deltaTime) { }
+        public void Rebind() { _floats.Clear(); _ints.Clear(); _bools.Clear(); _triggers.Clear(); _stateHash = StringToHash("Idle"); _playing = null; }
+        void Update() => Update(Time.deltaTime);
+
+        /// <summary>A set trigger of a state enters it; the playing clip advances and calls the events it passes, and ends in "Idle".</summary>
+        public void Update(float deltaTime)
+        {
+            foreach (var id in new List<int>(_triggers))
+            {
+                var state = runtimeAnimatorController?.Find(s => s.trigger, id);
+                if (state == null) continue;
+                _triggers.Remove(id);
+                EnterState(StringToHash(state.name));
+            }
+            if (_playing?.clip == null) return;
+            float from = _clipTime, length = _playing.clip.length;
+            _clipTime += deltaTime * speed;
+            var playing = _playing;
+            foreach (var e in playing.clip.events)
+                if (e.time >= from && (e.time < _clipTime || _clipTime >= length)) SendAnimationEvent(e);
+            if (_clipTime >= length && _playing == playing) EnterState(StringToHash("Idle"));
+        }
         public void WriteDefaultValues() { }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour { foreach (var b in _behaviours) if (b is T t) return t; return null; }
@@ -154,6 +213,29 @@ namespace UnityEngine
             }
         }
 
+        void SendAnimationEvent(AnimationEvent e)
+        {
+            foreach (var mb in gameObject.GetComponents<MonoBehaviour>())
+            {
+                if (mb == null) continue;
+                for (var t = mb.GetType(); t != null; t = t.BaseType)
+                {
+                    var m = Array.Find(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly),
+                        x => x.Name == e.functionName && x.GetParameters().Length <= 1);
+                    if (m == null) continue;
+                    var ps = m.GetParameters();
+                    object arg = ps.Length == 0 ? null : Argument(ps[0].ParameterType, e);
+                    try { m.Invoke(mb, ps.Length == 0 ? null : new[] { arg }); }
+                    catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
+                    break;
+                }
+            }
+        }
+
+        static object Argument(Type t, AnimationEvent e) =>
+            t == typeof(string) ? e.stringParameter : t == typeof(float) ? e.floatParameter : t == typeof(int) ? e.intParameter
+            : t.IsEnum ? Enum.ToObject(t, e.intParameter) : t == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
+
         static MethodInfo FindEventMethod(Type t, string name, object argument)
         {
             foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -171,6 +253,8 @@ namespace UnityEngine
             var old = StateInfo(_stateHash);
             _stateHash = hash;
             _stateStartTime = Time.time;
+            _playing = runtimeAnimatorController?.Find(s => s.name, hash);
+            _clipTime = 0f;
             var now = StateInfo(hash);
             foreach (var b in _behaviours.ToArray()) b.OnStateExit(this, old, 0);
             foreach (var b in _behaviours.ToArray()) b.OnStateEnter(this, now, 0);
