@@ -190,10 +190,11 @@ namespace UnityEngine
 
         static int Rank(string message) => message == "OnTriggerExit" ? 0 : message == "OnTriggerEnter" ? 1 : 2;
 
-        /// <summary>Sends a trigger message to the MonoBehaviours of the collider's object and of its Rigidbody's object (disabled scripts included, as in Unity).</summary>
+        /// <summary>Sends a trigger message to the MonoBehaviours of the collider's object and of its Rigidbody's object (disabled scripts included,
+        /// as in Unity); none to an object deactivated by an earlier message of the step (a bullet back in its pool).</summary>
         static void Send(Collider self, string message, Collider other)
         {
-            if (self == null || other == null) return;
+            if (self == null || other == null || !self.gameObject.activeInHierarchy) return;
             var targets = new List<GameObject> { self.gameObject };
             var rb = self.attachedRigidbody;
             if (rb != null && rb.gameObject != self.gameObject) targets.Add(rb.gameObject);
