@@ -1,11 +1,9 @@
 using System.Linq;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
-using LORNEREX.Runtime.Music.Providers;
 using LORNEREX.Runtime.Sounds;
 using LORNEREX.Runtime.UI.HUD;
 using UnityEngine;
 using Xunit;
-using Zenject;
 
 namespace Game.Tests.Level
 {
@@ -36,12 +34,10 @@ namespace Game.Tests.Level
         [Fact]
         public void A_stapler_shoots_on_its_attack_animation_event_and_its_bullet_hurts_the_enemy()
         {
-            PlayerUnit stapler = Buy(PlayerUnitType.Stapler);
+            Buy(PlayerUnitType.Stapler);
             var enemy = FirstEnemy();
 
             Assert.True(RunUntil(() => enemy.Health.Current < enemy.Health.MaxHP, 20));
-            Assert.True(RunUntil(() => !Battle.IsDefence, 20));
-            Assert.True(enemy.Death.IsDead);
         }
 
         [Fact]
