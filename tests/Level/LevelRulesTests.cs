@@ -69,19 +69,21 @@ namespace Game.Tests.Level
             StartFromLobby(BearID.Constructor, 1);
             CloseTutorials();
             BuyUnit(Cell);
+            Press("Cheats");
+            for (int i = Waves.Wave; i < Waves.TotalWaves - 2; i++) Press("Next wave");
             bool won = false;
             Battle.GameWin += () => won = true;
 
             Assert.True(PlayWave());
             Assert.True(Waves.IsInfinite);
             Assert.True(PlayWave());
-            Assert.Equal((1, 1), (Waves.Wave, Waves.InfiniteWave));
+            Assert.Equal((Waves.TotalWaves - 1, 1), (Waves.Wave, Waves.InfiniteWave));
 
             StartWave();
             Assert.True(RunUntil(() => Characters.Registry.AllEnemies.Count == 1, 5));
             Assert.Equal(9f, Characters.Registry.AllEnemies[0].Health.MaxHP);
             Assert.True(RunUntil(() => { CloseTutorials(); return !Battle.IsDefence; }, 60));
-            Assert.Equal((1, 2), (Waves.Wave, Waves.InfiniteWave));
+            Assert.Equal((Waves.TotalWaves - 1, 2), (Waves.Wave, Waves.InfiniteWave));
             Assert.False(won);
         }
 

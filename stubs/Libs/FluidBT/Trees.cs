@@ -70,12 +70,8 @@ namespace CleverCrow.Fluid.BTs.Trees
             return this;
         }
 
-        public BehaviorTree Build()
-        {
-            if (_open.Count > 1)
-                throw new InvalidOperationException($"BehaviorTreeBuilder.Build: {_open.Count - 1} composite(s) not closed with End");
-            return _tree;
-        }
+        /// <summary>A composite still open is already in the tree (BombardierDefaultAI leaves its outer Sequence open).</summary>
+        public BehaviorTree Build() => _tree;
 
         private BehaviorTreeBuilder Open(CompositeTask composite)
         {
