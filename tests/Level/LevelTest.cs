@@ -74,6 +74,17 @@ namespace Game.Tests.Level
             return lobby;
         }
 
+        /// <summary>Unlocks every level from the menu's debug overlay and presses the lobby's sandbox button.</summary>
+        protected void StartSandbox()
+        {
+            var lobby = BootToLobby();
+            Press("Levels");
+            Press("Unlock all levels");
+            lobby.GetComponentsInChildren<LevelButton>(true).Single(b => b.name == "Polygon").Button.onClick.Invoke();
+            WaitForBattle();
+            CloseTutorials();
+        }
+
         /// <summary>Runs frames until a level scene's battle has been set up (after a boot or a scene load).</summary>
         protected void WaitForBattle()
         {

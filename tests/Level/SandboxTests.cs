@@ -23,17 +23,6 @@ namespace Game.Tests.Level
         private EnemyUnitPlacement Placement => Scene.Resolve<EnemyUnitPlacement>();
         private PolygonEnemySettingsPanel Settings => Control<PolygonEnemySettingsPanel>();
 
-        /// <summary>Unlocks every level from the menu's debug overlay and presses the lobby's sandbox button.</summary>
-        private void StartSandbox()
-        {
-            var lobby = BootToLobby();
-            Press("Levels");
-            Press("Unlock all levels");
-            lobby.GetComponentsInChildren<LevelButton>(true).Single(b => b.name == "Polygon").Button.onClick.Invoke();
-            WaitForBattle();
-            CloseTutorials();
-        }
-
         /// <summary>Presses the HUD's enemy button, drags the preview over the cell and releases it there.</summary>
         private void PlaceEnemy(int button, Vector2Int cell)
         {

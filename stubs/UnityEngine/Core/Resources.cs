@@ -223,9 +223,10 @@ namespace UnityEngine.StandIn
     // component's field, unless the field names a prefab, a new child object of the component's GameObject instead).
     // A component's data may also hold "$components" (more components on its GameObject) and "$children" (child objects),
     // each an object {"$type": "...", fields...}: how a prefab or scene object is a tree. A field written "." or "./A/B" refers to
-    // the component's own GameObject or an object of its tree, "/Name" an object of the loaded scene; an object with "$active": false starts inactive; "$layer" and
+    // the component's own GameObject or an object of its tree, "../A" one under its parent, "/Name" an object of the loaded scene; an object with "$active": false starts inactive; "$layer" and
     // "$position" set its GameObject's layer (by name) and local position. A field written null stays null (no placeholder).
     // The stand-in's own components (colliders, agents...) take their public settable properties as fields.
+    // A UnityEvent's persistent calls are written {"persistentCalls": [{"target": reference, "method": "Name", "argument": value}]}.
     public static class Data
     {
         [ThreadStatic] static Component s_Owner;
@@ -356,7 +357,7 @@ namespace UnityEngine.StandIn
         static Object Resolve(string s, Type want)
         {
             if (string.IsNullOrEmpty(s)) return null;
-            if ((s == "." || s.StartsWith("./")) && s_Owner != null) return Local(s_Owner, s.Substring(1), want);
+            if ((s == "." || s == ".." || s.StartsWith("./") || s.StartsWith("../")) && s_Owner != null) return Local(s_Owner, s, want);
             if (s.StartsWith("/")) return SceneObject(s.Substring(1), want);
             var file = Path.Combine(Resources.RootDirectory, s.Replace('\\', '/').Trim('/') + ".json");
             if (File.Exists(file)) return Resources.Load(s, want);
@@ -370,11 +371,15 @@ namespace UnityEngine.StandIn
             return Placeholders.Shared(want);
         }
 
-        // "." is the component's own GameObject, "./A/B" an object of its tree (made by "$children"): a reference inside a prefab.
+        // "." is the component's own GameObject, "./A/B" an object of its tree (made by "$children"), ".." its parent, "../A" one under
+        // its parent (each "../" a level higher, already made): a reference inside a prefab.
         static Object Local(Component owner, string path, Type want)
         {
-            var t = path.Trim('/').Length == 0 ? owner.transform : owner.transform.Find(path.Trim('/'));
-            if (t == null) { Debug.LogWarning($"Data: no '.{path}' under {owner.name}."); return null; }
+            var t = owner.transform;
+            for (; path == ".." || path.StartsWith("../"); path = path.Substring(Math.Min(3, path.Length))) t = t?.parent;
+            path = path.TrimStart('.').Trim('/');
+            t = t == null || path.Length == 0 ? t : t.Find(path);
+            if (t == null) { Debug.LogWarning($"Data: no '{path}' from {owner.name}."); return null; }
             var go = t.gameObject;
             if (want == typeof(GameObject) || want == typeof(Object)) return go;
             if (want == typeof(RectTransform) && !(go.transform is RectTransform)) go.AddComponent<RectTransform>();
@@ -415,12 +420,14 @@ namespace UnityEngine.StandIn
         sealed class UnityContractResolver : DefaultContractResolver
         {
             static bool UnityRules(Type t) => typeof(Object).IsAssignableFrom(t) || TypeHelper.IsUnitySerializableClass(t);
-            // Unity's own components (the stand-in's) serialize their settings: here their public settable properties.
+            // Unity's own components (the stand-in's) serialize their settings: here their public settable properties (of a game
+            // component derived from one, e.g. a Toggle, those its stand-in base declares).
             protected override List<MemberInfo> GetSerializableMembers(Type t) =>
                 !UnityRules(t) ? base.GetSerializableMembers(t)
-                : t.Assembly == TypeHelper.StubAssembly && typeof(Component).IsAssignableFrom(t)
+                : typeof(Component).IsAssignableFrom(t)
                     ? TypeHelper.SerializedFields(t).Cast<MemberInfo>().Concat(t.GetProperties(BindingFlags.Instance | BindingFlags.Public)
-                        .Where(p => p.SetMethod?.IsPublic == true && p.GetIndexParameters().Length == 0)).ToList()
+                        .Where(p => p.SetMethod?.IsPublic == true && p.GetIndexParameters().Length == 0 && p.DeclaringType.Assembly == TypeHelper.StubAssembly
+                                    && (t.Assembly == TypeHelper.StubAssembly || !TypeHelper.IsCore(p.DeclaringType)))).ToList()
                     : TypeHelper.SerializedFields(t).Cast<MemberInfo>().ToList();
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization ms)
             {

@@ -163,10 +163,19 @@ namespace UnityEngine
                 {
                     if (stub ? f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType) : !TypeHelper.IsSerialized(f)) continue;
                     var v = f.GetValue(src);
-                    if (v is UnityEventBase) { if (f.GetValue(dst) == null) f.SetValue(dst, TypeHelper.New(v.GetType())); continue; }
+                    if (v is UnityEventBase e) { f.SetValue(dst, CloneEvent(e, f.GetValue(dst), map)); continue; }
                     f.SetValue(dst, CloneValue(v, map, depth));
                 }
             }
+        }
+
+        // A clone's event starts without runtime listeners; its persistent calls are the original's, targets inside the clone remapped.
+        static UnityEventBase CloneEvent(UnityEventBase src, object existing, Dictionary<object, object> map)
+        {
+            var e = existing as UnityEventBase ?? (UnityEventBase)TypeHelper.New(src.GetType());
+            e.persistentCalls = src.persistentCalls?.Select(c => new PersistentCall
+                { target = c.target != null && map.TryGetValue(c.target, out var m) ? (Object)m : c.target, method = c.method, argument = c.argument }).ToList();
+            return e;
         }
 
         static object CloneValue(object v, Dictionary<object, object> map, int depth)
@@ -176,7 +185,7 @@ namespace UnityEngine
             var t = v.GetType();
             if (t.IsValueType || v is string || depth > 8) return v;
             if (v is Delegate) return null;
-            if (v is UnityEventBase) return TypeHelper.New(t);
+            if (v is UnityEventBase ev) return CloneEvent(ev, null, map);
             if (v is Array arr && arr.Rank == 1)
             {
                 var a = Array.CreateInstance(t.GetElementType(), arr.Length);
