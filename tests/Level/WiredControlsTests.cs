@@ -2,7 +2,11 @@ using LORNEREX.Runtime;
 using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.UI.HUD;
 using LORNEREX.Runtime.UI.Windows;
+using System.Linq;
+using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -29,12 +33,61 @@ namespace Game.Tests.Level
         }
     
         [Fact]
+        public void The_remove_units_button_clears_the_players_units()
+        {
+            StartLevel();
+            CloseTutorials();
+            BuyUnit(new Vector2Int(7, 2));
+            Assert.NotNull(UnitAt(new Vector2Int(7, 2)));
+
+            Click(Hud, "RemoveUnitsButton");
+            Frames(2);
+            Assert.Empty(Characters.Registry.AllPlayerUnit);
+        }
+
+        [Fact]
+        public void The_ability_button_fires_the_selected_units_ability_in_defence()
+        {
+            StartLevel();
+            CloseTutorials();
+            BuyUnit(new Vector2Int(7, 2));
+            StartWave();
+            CloseTutorials();
+            Tap(new Vector2Int(7, 2));
+            var unit = UnitAt(new Vector2Int(7, 2));
+            Assert.True(unit.Ability.IsAvailable);
+
+            Control<UseUnitAbilityButton>().GetComponent<Button>().OnPointerClick(null);
+            Assert.False(unit.Ability.IsAvailable);
+        }
+
+        [Fact]
+        public void The_sandbox_switch_shows_the_enemy_shop_whose_settings_tune_and_delete_a_placed_enemy()
+        {
+            StartSandbox();
+            var shop = Control<EnemyUnitBuyPanel>();
+            var settings = Control<PolygonEnemySettingsPanel>();
+            Assert.False(shop.gameObject.activeSelf);
+
+            Click(Control<UnitMagazineSwitch>(), "SwitchButton");
+            Assert.True(shop.gameObject.activeSelf && settings.gameObject.activeSelf);
+            Assert.False(Control<UnitBuyPanel>().gameObject.activeSelf);
+            Assert.All(shop.GetComponentsInChildren<BuyEnemyUnitButton>(), b => Assert.NotEmpty(b.GetComponentInChildren<TMP_Text>().text));
+            DragFrom(shop.GetComponentsInChildren<BuyEnemyUnitButton>()[0], new Vector2Int(7, 13));
+
+            var subWave = Scene.Resolve<IWaveController>().WaveInfo.SubWaveList[0];
+            settings.GetComponentInChildren<TumblerToggle>().isOn = true;
+            settings.GetComponentsInChildren<Slider>().Single(s => s.name == "_spawnDelaySlider").value = 7;
+            Assert.Equal((true, 7), (subWave.IsInfinite, subWave.TimeToNextSubWave));
+
+            Click(settings, "DeleteButton");
+            Assert.Empty(subWave.CharactersList);
+        }
+
+        [Fact]
         public void A_unit_bought_in_the_sandbox_stands_on_its_cell_for_its_price()
         {
             StartSandbox();
-            Control<UnitMagazineSwitch>().Switch();
-            DragFrom(Control<EnemyUnitBuyPanel>().GetComponentsInChildren<BuyEnemyUnitButton>(true)[0], new Vector2Int(7, 13));
-            Control<UnitMagazineSwitch>().Switch();
             uint honey = Honey;
             BuyUnit(new Vector2Int(7, 2));
             Assert.NotNull(UnitAt(new Vector2Int(7, 2)));
