@@ -58,6 +58,7 @@ namespace Game.Tests.Level
         protected void StartFromLobby(BearID bear, int level)
         {
             var lobby = BootToLobby();
+            Frames(2); // as a player sees the lobby: its welcome tutorial opens a frame after it (else on a panel the level load destroyed)
             lobby.GetComponentsInChildren<ButtonBearSelect>(true).Single(b => b.Type == bear).Toggle.isOn = true;
             lobby.GetComponentsInChildren<LevelButton>(true)[level].Button.onClick.Invoke();
             WaitForBattle();
