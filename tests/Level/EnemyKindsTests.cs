@@ -55,10 +55,10 @@ namespace Game.Tests.Level
             Enemy ant = SandboxAgainst(2);
             Assert.Equal(EnemyName.AntDefault, ant.EnemyNameNum);
 
-            Assert.True(RunUntil(() => Unit.Health.Current < Unit.Health.MaxHP, 20));
+            Assert.True(RunUntil(() => Unit.Health.DamageTaken > 0, 20));
             Assert.Equal(3f, Distance(ant, Unit), 1);
             Assert.Equal(3, GameObject.Find("EnemyBullets").transform.childCount);
-            Assert.Equal(Unit.Health.MaxHP - Unit.Health.Current, Scene.Resolve<IWaveStatistics>().Data.PlayerStats[PlayerStats.DamageReceived]);
+            Assert.Equal(Unit.Health.DamageTaken, Scene.Resolve<IWaveStatistics>().Data.PlayerStats[PlayerStats.DamageReceived]);
         }
 
         [Fact]
@@ -67,11 +67,11 @@ namespace Game.Tests.Level
             Enemy bombardier = SandboxAgainst(3);
             Assert.Equal(EnemyName.BombardierDefault, bombardier.EnemyNameNum);
 
-            Assert.True(RunUntil(() => Unit.Health.Current < Unit.Health.MaxHP, 20));
+            Assert.True(RunUntil(() => Unit.Health.DamageTaken > 0, 20));
             Assert.True(Distance(bombardier, Unit) > 2.5f, "the bomb falls from range");
-            Assert.Equal(Unit.Health.MaxHP - 2, Unit.Health.Current);
+            Assert.Equal(2, Unit.Health.DamageTaken);
 
-            Assert.True(RunUntil(() => Unit.Health.Current < Unit.Health.MaxHP - 2, 10));
+            Assert.True(RunUntil(() => Unit.Health.DamageTaken > 2, 10));
             Assert.Equal(1f, Distance(bombardier, Unit), 1);
         }
 
@@ -84,7 +84,7 @@ namespace Game.Tests.Level
             Enemy devastator = EnemyOf(EnemyName.BeetleDevastator);
             Assert.True(RunUntil(() => devastator.transform.position.z < Unit.transform.position.z, 10));
             Assert.Equal(5.5f, devastator.transform.position.x, 1);
-            Assert.Equal(Unit.Health.MaxHP, Unit.Health.Current);
+            Assert.Equal(0, Unit.Health.DamageTaken);
             Press("Complete wave");
             Assert.True(RunUntil(() => !Battle.IsDefence, 5));
 
@@ -92,7 +92,7 @@ namespace Game.Tests.Level
             Assert.True(RunUntil(() => EnemyOf(EnemyName.BeetleHunter) != null, 5));
             Enemy hunter = EnemyOf(EnemyName.BeetleHunter);
             Assert.True(RunUntil(() => hunter.transform.position.x < 5, 10), "the beetle hunter leaves its lane");
-            Assert.True(RunUntil(() => Unit.Health.Current < Unit.Health.MaxHP, 10));
+            Assert.True(RunUntil(() => Unit.Health.DamageTaken > 0, 10));
         }
 
         [Fact]
@@ -104,7 +104,7 @@ namespace Game.Tests.Level
             Assert.True(RunUntil(() => EnemyOf(EnemyName.BeetleRam) != null, 5));
             Enemy ram = EnemyOf(EnemyName.BeetleRam);
 
-            Assert.True(RunUntil(() => Unit.Health.Current < Unit.Health.MaxHP, 20));
+            Assert.True(RunUntil(() => Unit.Health.DamageTaken > 0, 20));
             float struckAt = ram.transform.position.z;
             Assert.True(RunUntil(() => ram.transform.position.z < Unit.transform.position.z, 2));
             Assert.True(struckAt > Unit.transform.position.z);
