@@ -62,6 +62,16 @@ namespace Game.Tests.Level
         }
 
         [Fact]
+        public void A_wasp_shoots_a_pooled_bullet_when_its_attack_clip_reaches_the_shot()
+        {
+            Enemy wasp = SandboxAgainst(1);
+            Assert.Equal(EnemyName.WaspDefault, wasp.EnemyNameNum);
+
+            Assert.True(RunUntil(() => Unit.Health.DamageTaken > 0, 20));
+            Assert.True(GameObject.Find("EnemyBullets").transform.childCount > 0);
+        }
+
+        [Fact]
         public void A_bombardier_bombs_the_unit_once_from_range_then_closes_in_to_melee()
         {
             Enemy bombardier = SandboxAgainst(3);
