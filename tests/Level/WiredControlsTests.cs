@@ -1,4 +1,5 @@
 using LORNEREX.Runtime;
+using LORNEREX.Runtime.Gameplay.Factories;
 using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.UI.HUD;
 using LORNEREX.Runtime.UI.Windows;
@@ -82,6 +83,11 @@ namespace Game.Tests.Level
 
             Click(settings, "DeleteButton");
             Assert.Empty(subWave.CharactersList);
+
+            var toggles = shop.GetComponentsInChildren<Toggle>();
+            toggles.Single(t => t.name == "HunterEnemies").isOn = true;
+            Assert.Equal(new[] { "HunterEnemies" }, toggles.Where(t => t.isOn).Select(t => t.name));
+            Assert.Equal(EnemyName.BeetleHunter, shop.GetComponentsInChildren<BuyEnemyUnitButton>()[0].UnitConfig.Name);
         }
 
         [Fact]
