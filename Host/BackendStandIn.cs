@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
@@ -7,11 +8,14 @@ namespace Host
 {
     /// <summary>
     /// Starts the backend stand-in server (stubs/BackendServer) in this process on 127.0.0.1, unless
-    /// one already listens on the port the game's BackendServerSettings point at.
+    /// one already listens on the port the game's BackendServerSettings point at. It keeps its store in the persistent
+    /// data folder, so a later start on the same saves finds the players, tokens and activities it was sent.
     /// </summary>
     public static class BackendStandIn
     {
         public const int Port = 5080;
+
+        private static Thread _server;
 
         public static void EnsureStarted()
         {
@@ -21,16 +25,31 @@ namespace Host
             }
 
             var entryPoint = Assembly.Load("BackendServer").EntryPoint;
-            var thread = new Thread(() => entryPoint.Invoke(null, new object[] { new[] { "--port", Port.ToString() } }))
+            string store = Path.Combine(UnityEngine.Application.persistentDataPath, "BackendStandIn", "store.json");
+            var thread = new Thread(() => entryPoint.Invoke(null, new object[] { new[] { "--port", Port.ToString(), "--store", store } }))
             {
                 IsBackground = true,
                 Name = "Backend stand-in"
             };
             thread.Start();
+            _server = thread;
             for (int attempt = 0; attempt < 100 && !IsListening(); attempt++)
             {
                 Thread.Sleep(100);
             }
+        }
+
+        /// <summary>Stops the server this process started, as the end of its process does.</summary>
+        public static void Stop()
+        {
+            if (_server == null)
+            {
+                return;
+            }
+
+            StandInServer.Running.Lifetime.StopApplication();
+            _server.Join();
+            _server = null;
         }
 
         private static bool IsListening()

@@ -68,10 +68,25 @@ namespace Host
         /// </summary>
         public static void Start(string startScene)
         {
+            PutExplorerOnPath();
             RegisterScenes();
             CallRuntimeInitializeMethods();
             ProjectContext.Create(ProjectInstallers.Select(Installer));
             SceneManager.LoadScene(startScene);
+        }
+
+        /// <summary>
+        /// Windows Explorer's stand-in (stubs/WindowsExplorer, copied beside the start), which the game starts by name
+        /// to show a shared scheme, is found on the PATH as on Windows.
+        /// </summary>
+        private static void PutExplorerOnPath()
+        {
+            string folder = Path.Combine(AppContext.BaseDirectory, "WindowsExplorer");
+            string path = Environment.GetEnvironmentVariable("PATH") ?? string.Empty;
+            if (!path.Split(Path.PathSeparator).Contains(folder))
+            {
+                Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + path);
+            }
         }
 
         private static void RegisterScenes()

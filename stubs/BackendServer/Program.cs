@@ -1,6 +1,8 @@
-// Stand-in for the game's backend server (IDP, awards, activities): routes of BackendUrlSettings, kept in memory. Not the real backend.
+// Stand-in for the game's backend server (IDP, awards, activities): routes of BackendUrlSettings, kept in memory and, with
+// `--store FILE`, in that file across starts. Not the real backend.
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 
 // Port: `--port N`, a bare number, or BACKEND_PORT; default 5080. Listens on 127.0.0.1 only.
@@ -10,7 +12,8 @@ string portText = builder.Configuration["port"] ?? args.FirstOrDefault(a => int.
 builder.WebHost.UseUrls($"http://127.0.0.1:{int.Parse(portText)}");
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 var app = builder.Build();
-var store = new Store();
+var store = new Store(builder.Configuration["store"]);
+StandInServer.Running = app;
 
 // --- IDP: registration, tokens, user, Talent link ---
 app.MapPost("/auth/register", async (HttpRequest request) =>
@@ -197,6 +200,12 @@ static async Task<JsonNode> ReadJson(HttpRequest request)
     }
 }
 
+/// <summary>The server running in this process (the start stops it through StopAsync).</summary>
+public static class StandInServer
+{
+    public static WebApplication Running;
+}
+
 /// <summary>A registered player with what was sent for it.</summary>
 sealed class Player
 {
@@ -206,7 +215,7 @@ sealed class Player
     public string ApplicationId;
     public string TalentId;
     public JsonObject User;
-    public readonly List<JsonObject> Activities = new List<JsonObject>();
+    public List<JsonObject> Activities = new List<JsonObject>();
     public JsonArray UserAwards = new JsonArray();
     public JsonArray UserProgress = new JsonArray();
 }
@@ -222,18 +231,45 @@ sealed class Artefact
     }
 }
 
-/// <summary>Everything the server keeps, behind one lock.</summary>
+/// <summary>Everything the server keeps, behind one lock; with a file, read from it at start and written to it on every change.</summary>
 sealed class Store
 {
     private const int TokenLifetimeSeconds = 3600;
+    private static readonly JsonSerializerOptions FileFormat = new JsonSerializerOptions { IncludeFields = true };
     private readonly object _lock = new object();
-    private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
-    private readonly Dictionary<string, (string PlayerId, DateTime Expires)> _tokens = new Dictionary<string, (string, DateTime)>();
-    private readonly Dictionary<string, JsonArray> _catalogues = new Dictionary<string, JsonArray>();
-    public readonly Dictionary<string, Artefact> Artefacts = new Dictionary<string, Artefact>();
+    private readonly string _file;
+    private readonly Saved _saved = new Saved();
+    private Dictionary<string, Player> _players => _saved.Players;
+    private Dictionary<string, (string PlayerId, DateTime Expires)> _tokens => _saved.Tokens;
+    private Dictionary<string, JsonArray> _catalogues => _saved.Catalogues;
+    public Dictionary<string, Artefact> Artefacts => _saved.Artefacts;
+
+    public Store(string file)
+    {
+        _file = file;
+        if (file != null && File.Exists(file))
+            _saved = JsonSerializer.Deserialize<Saved>(File.ReadAllText(file), FileFormat);
+    }
 
     public T Read<T>(Func<T> read) { lock (_lock) return read(); }
-    public void Write(Action write) { lock (_lock) write(); }
+    public void Write(Action write) { lock (_lock) { write(); Save(); } }
+
+    private void Save()
+    {
+        if (_file is null)
+            return;
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_file)));
+        File.WriteAllText(_file + ".tmp", JsonSerializer.Serialize(_saved, FileFormat));
+        File.Move(_file + ".tmp", _file, true);
+    }
+
+    private sealed class Saved
+    {
+        public Dictionary<string, Player> Players = new Dictionary<string, Player>();
+        public Dictionary<string, (string PlayerId, DateTime Expires)> Tokens = new Dictionary<string, (string, DateTime)>();
+        public Dictionary<string, JsonArray> Catalogues = new Dictionary<string, JsonArray>();
+        public Dictionary<string, Artefact> Artefacts = new Dictionary<string, Artefact>();
+    }
 
     public Player Register(string deviceId, string applicationId)
     {
@@ -259,6 +295,7 @@ sealed class Store
                 return (null, 0);
             string token = Convert.ToHexStringLower(RandomNumberGenerator.GetBytes(24));
             _tokens[token] = (player.Id, DateTime.UtcNow.AddSeconds(TokenLifetimeSeconds));
+            Save();
             return (token, TokenLifetimeSeconds);
         }
     }

@@ -32,7 +32,7 @@ namespace RuntimeNodeEditor
     /// assigned): this object → GraphContainer (panned and scaled) → the drawer's line container,
     /// nodeContainer, screensContainer.
     /// </summary>
-    public class NodeGraph : MonoBehaviour, IPointerClickHandler, IDragHandler
+    public class NodeGraph : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndDragHandler
     {
         private RectTransform _graphContainer;
         private RectTransform _nodeContainer;
@@ -384,6 +384,12 @@ namespace RuntimeNodeEditor
         }
 
         public void OnDrag(PointerEventData eventData) => Signal?.InvokeGraphPointerDrag(eventData);
+
+        /// <summary>
+        /// The pointer that dragged over the graph is released: a connection drag started without a
+        /// handle (the game's moving of a link's end) ends here, over the node it is dropped on.
+        /// </summary>
+        public void OnEndDrag(PointerEventData eventData) => OnDragEnd(eventData);
 
         #endregion
     }

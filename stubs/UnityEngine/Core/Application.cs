@@ -98,6 +98,9 @@ namespace UnityEngine
             QuitExitCode = exitCode;
             Lifecycle.BroadcastApplicationMessage(m => m.OnApplicationQuit);
             try { quitting?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
+            // As the player does on quit: every object of the loaded scenes and DontDestroyOnLoad is destroyed (OnDisable, OnDestroy).
+            foreach (var go in GameObject.s_All.ToArray())
+                if (!go.m_Destroyed && !go.IsAsset && go.transform.parent == null) Lifecycle.DestroyNow(go);
             PlayerPrefs.Save();
             QuitRequested?.Invoke(exitCode);
         }
