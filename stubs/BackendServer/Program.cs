@@ -200,7 +200,7 @@ static async Task<JsonNode> ReadJson(HttpRequest request)
     }
 }
 
-/// <summary>The server running in this process (the start stops it through StopAsync).</summary>
+/// <summary>The server running in this process (the start stops it through its Lifetime).</summary>
 public static class StandInServer
 {
     public static WebApplication Running;
