@@ -47,7 +47,11 @@ namespace Host
                 return;
             }
 
-            StandInServer.Running.Lifetime.StopApplication();
+            lock (StandInServer.Running)
+            {
+                StandInServer.Running[Port].Lifetime.StopApplication();
+                StandInServer.Running.Remove(Port);
+            }
             _server.Join();
             _server = null;
         }

@@ -13,7 +13,8 @@ builder.WebHost.UseUrls($"http://127.0.0.1:{int.Parse(portText)}");
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 var app = builder.Build();
 var store = new Store(builder.Configuration["store"]);
-StandInServer.Running = app;
+lock (StandInServer.Running)
+    StandInServer.Running[int.Parse(portText)] = app;
 
 // --- IDP: registration, tokens, user, Talent link ---
 app.MapPost("/auth/register", async (HttpRequest request) =>
@@ -200,10 +201,10 @@ static async Task<JsonNode> ReadJson(HttpRequest request)
     }
 }
 
-/// <summary>The server running in this process (the start stops it through its Lifetime).</summary>
+/// <summary>The servers started in this process by port (the start stops its own through its Lifetime).</summary>
 public static class StandInServer
 {
-    public static WebApplication Running;
+    public static readonly Dictionary<int, WebApplication> Running = new Dictionary<int, WebApplication>();
 }
 
 /// <summary>A registered player with what was sent for it.</summary>
