@@ -48,6 +48,9 @@ namespace Game.Tests.Level
             StartWave();
             Assert.True(RunUntil(() => Characters.Registry.AllEnemies.Count == 1, 5));
             Assert.Equal(SpawnCell, Grid.GetGridPos(Characters.Registry.AllEnemies[0].transform.position));
+
+            Control<KillAllByPlayerButton>().GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+            Assert.True(RunUntil(() => Characters.Registry.AllEnemies.Count == 0, 2));
         }
 
         [Fact]
