@@ -8,6 +8,7 @@ using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
 using LORNEREX.Runtime.Gameplay.Services;
 using LORNEREX.Runtime.Infrastructure.BackendServer.Interfaces;
 using LORNEREX.Runtime.Meta;
+using LORNEREX.Runtime.Statistics;
 using LORNEREX.Runtime.StateMachine.FsmConvertor;
 using LORNEREX.Runtime.TranslatorService;
 using LORNEREX.Runtime.UI.Elements;
@@ -113,6 +114,10 @@ namespace Game.Tests.Level
             Frames(2);
             Vector3 entered = bear.transform.position;
             Assert.True(RunUntil(() => Vector3.Distance(bear.transform.position, entered) > 1, 5), "the Beekeeper's bear goes after the enemies");
+            // Its swings (the clip's events) hurt an enemy before its time is up and the ram on the way back could.
+            IWaveStatistics stats = Scene.Resolve<IWaveStatistics>();
+            Assert.True(RunUntil(() => stats.Data.PlayerStats.ContainsKey(PlayerStats.BeekeeperDamage), 10), "the bear's attack hurts an enemy");
+            Assert.True(RunUntil(() => bear.transform.position == new Vector3(27.26f, 0f, -13.4f), 20), "the bear goes back to its hide");
         }
 
         [Fact]

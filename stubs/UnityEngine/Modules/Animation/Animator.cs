@@ -11,8 +11,8 @@ namespace UnityEngine
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
     /// <summary>Stand-in: the controller is its states as its data writes them, {"states":[{"name":"Attack","trigger":"Attack",
-    /// "clip":{"length":0.5,"events":[{"time":0.2,"functionName":"OnAttack"}]}}]}: a state is entered by Play or by its trigger,
-    /// plays its clip once and returns to "Idle".</summary>
+    /// "clip":{"length":0.5,"events":[{"time":0.2,"functionName":"OnAttack"}]}}]}: a state is entered by Play or by its trigger
+    /// (when its "conditions", e.g. [{"parameter":"AttackIndex","equals":0}], all hold, as a transition's), plays its clip once and returns to "Idle".</summary>
     public class RuntimeAnimatorController : Object
     {
         [Serializable]
@@ -21,16 +21,26 @@ namespace UnityEngine
             public string name;
             public string trigger;
             public AnimationClip clip;
+            public Condition[] conditions;
+        }
+
+        /// <summary>Holds when the parameter (int, bool as 1/0, or float) equals the value.</summary>
+        [Serializable]
+        public class Condition
+        {
+            public string parameter;
+            public float equals;
         }
 
         [SerializeField, JsonProperty("states")] internal State[] m_States = Array.Empty<State>();
 
         public AnimationClip[] animationClips => Array.ConvertAll(m_States ?? Array.Empty<State>(), s => s.clip);
 
-        internal State Find(Func<State, string> key, int hash)
+        internal State Find(Func<State, string> key, int hash, Func<Condition, bool> holds = null)
         {
             foreach (var s in m_States ?? Array.Empty<State>())
-                if (!string.IsNullOrEmpty(key(s)) && Animator.StringToHash(key(s)) == hash) return s;
+                if (!string.IsNullOrEmpty(key(s)) && Animator.StringToHash(key(s)) == hash
+                    && (holds == null || Array.TrueForAll(s.conditions ?? Array.Empty<Condition>(), c => holds(c)))) return s;
             return null;
         }
     }
@@ -176,7 +186,7 @@ namespace UnityEngine
         {
             foreach (var id in new List<int>(_triggers))
             {
-                var state = runtimeAnimatorController?.Find(s => s.trigger, id);
+                var state = runtimeAnimatorController?.Find(s => s.trigger, id, Holds);
                 if (state == null) continue;
                 _triggers.Remove(id);
                 EnterState(StringToHash(state.name));
@@ -190,6 +200,12 @@ namespace UnityEngine
             if (_clipTime >= length && _playing == playing) EnterState(StringToHash("Idle"));
         }
         public void WriteDefaultValues() { }
+
+        bool Holds(RuntimeAnimatorController.Condition c)
+        {
+            int id = StringToHash(c.parameter);
+            return (_ints.TryGetValue(id, out var i) ? i : _bools.TryGetValue(id, out var b) ? (b ? 1 : 0) : GetFloat(id)) == c.equals;
+        }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour { foreach (var b in _behaviours) if (b is T t) return t; return null; }
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { var l = new List<T>(); foreach (var b in _behaviours) if (b is T t) l.Add(t); return l.ToArray(); }
