@@ -213,35 +213,25 @@ namespace UnityEngine
         public void AddStateBehaviour(StateMachineBehaviour behaviour) { if (behaviour != null) _behaviours.Add(behaviour); }
 
         /// <summary>Stand-in: calls an animation-event method by name on the MonoBehaviours of this object, as an animation clip's event would.</summary>
-        public void SendAnimationEvent(string functionName, object argument = null)
-        {
-            foreach (var mb in gameObject.GetComponents<MonoBehaviour>())
-            {
-                if (mb == null) continue;
-                for (var t = mb.GetType(); t != null; t = t.BaseType)
-                {
-                    var m = FindEventMethod(t, functionName, argument);
-                    if (m == null) continue;
-                    try { m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { argument }); }
-                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-                    break;
-                }
-            }
-        }
+        public void SendAnimationEvent(string functionName, object argument = null) =>
+            SendAnimationEvent(t => FindEventMethod(t, functionName, argument), _ => argument);
 
-        void SendAnimationEvent(AnimationEvent e)
+        void SendAnimationEvent(AnimationEvent e) =>
+            SendAnimationEvent(t => Array.Find(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly),
+                x => x.Name == e.functionName && x.GetParameters().Length <= 1), parameterType => Argument(parameterType, e));
+
+        /// <summary>Calls the event's method (the first a MonoBehaviour of this object or one of its base types declares) with the argument its parameter takes.</summary>
+        void SendAnimationEvent(Func<Type, MethodInfo> find, Func<Type, object> argument)
         {
             foreach (var mb in gameObject.GetComponents<MonoBehaviour>())
             {
                 if (mb == null) continue;
                 for (var t = mb.GetType(); t != null; t = t.BaseType)
                 {
-                    var m = Array.Find(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly),
-                        x => x.Name == e.functionName && x.GetParameters().Length <= 1);
+                    var m = find(t);
                     if (m == null) continue;
                     var ps = m.GetParameters();
-                    object arg = ps.Length == 0 ? null : Argument(ps[0].ParameterType, e);
-                    try { m.Invoke(mb, ps.Length == 0 ? null : new[] { arg }); }
+                    try { m.Invoke(mb, ps.Length == 0 ? null : new[] { argument(ps[0].ParameterType) }); }
                     catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
                     break;
                 }
