@@ -202,6 +202,29 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void LinksAfterOneOnTheDefaultEventComeBackWhenTheEditorIsReopened()
+        {
+            OpenEditor();
+            Click(Editor, "_createNodeButton");
+            Click(Editor, "_createNodeButton");
+            var (scout, defence, gate) = (Nodes[0], Nodes[1], Nodes[2]);
+            defence.View.SetPosition(scout.View.Position + new Vector2(600, 0));
+            gate.View.SetPosition(scout.View.Position + new Vector2(600, -600));
+            Connect(scout, defence);
+            Connect(gate, defence);
+            ClickConnection(Connections.All.Single(connection => connection.FromNodeId == gate.Id));
+            Click(Editor, "_editButton");
+            Choose(Panel<PanelConnectionEditor>(), "_eventModuleName", "_moduleOptions", "Weapon");
+            Choose(Panel<PanelConnectionEditor>(), "_eventName", "_eventOptions", "TargetLeftRange");
+            Click(Panel<PanelConnectionEditor>(), "_applyButton");
+            string scheme = Describe(Graph());
+            Click(Editor, "_acceptButton");
+
+            OpenEditor();
+            Assert.Equal(scheme, Describe(Graph()));
+        }
+
+        [Fact]
         public void SaveWritesTheSchemeAsGraphml()
         {
             OpenEditor();
