@@ -74,14 +74,7 @@ namespace Game.Tests.Level
         [Fact]
         public void A_wave_won_with_the_players_own_behaviour_gives_the_Beekeeper_the_copter_that_the_lobby_shows_and_the_next_level_flies_with_its_bear()
         {
-            // The lobby opens with the Beekeeper's toggle on whichever bear is shown, and the bear toggles share no group:
-            // as for a player, a first click turns it off and the second selects the Beekeeper.
-            GameLobbyWindow first = BootToLobby();
-            Toggle beekeeper = first.GetComponentsInChildren<ButtonBearSelect>(true).Single(b => b.Type == BearID.Beekeeper).Toggle;
-            beekeeper.isOn = !beekeeper.isOn;
-            beekeeper.isOn = true;
-            first.GetComponentsInChildren<LevelButton>(true)[0].Button.onClick.Invoke();
-            WaitForBattle();
+            StartFromLobby(BearID.Beekeeper, 0);
             CloseTutorials();
             BuyUnit(Cell);
             PlayerUnit unit = UnitAt(Cell);
