@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Zenject;
 
@@ -22,7 +23,7 @@ namespace BRAMENEX.DebugSystem
             Container.Bind<IDebugPanel, IInitializable>().To<PanelsDebugPanel>().AsSingle();
             // NonLazy so the controller is built and its provider created even if nobody injects
             // it.
-            Container.Bind<IDebugPanelsController, IInitializable, ITickable>().To<DebugPanelsController>().AsSingle().NonLazy();
+            Container.Bind<IDebugPanelsController, IInitializable, ITickable, IDisposable>().To<DebugPanelsController>().AsSingle().NonLazy();
         }
     }
 }
