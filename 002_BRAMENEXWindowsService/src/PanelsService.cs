@@ -52,7 +52,7 @@ namespace BRAMENEX.WindowsService
                 panelInstance.Hide();
                 // SetParent is called after Hide, so the panel is already hidden when it moves
                 // under the shared parent.
-                panelInstance.transform.SetParent(_parentProvider.PanelsParent);
+                panelInstance.transform.SetParent(_parentProvider.PanelsParent, false);
                 // Drops the "(Clone)" suffix Unity adds to instantiated objects.
                 panelInstance.name = panelInstance.name.Replace("(Clone)", "");
 
