@@ -475,9 +475,10 @@ namespace LORNEREX.Runtime.BehaviourEditor
 			EditorNode node = GetNode(nodeId);
 			var cacheKey = node.View.GraphInternalId;
 
-			// TryAdd keeps an existing set. Ancestors are only added, never removed, so an entry
-			// can still list former parents after a re-parent.
+			// TryAdd keeps an existing set, which is cleared and refilled from the current parent
+			// chain so it lists no former parents after a re-parent.
 			_parentsCache.TryAdd(cacheKey, new HashSet<Node>());
+			_parentsCache[cacheKey].Clear();
 			node = GetNode(node.ParentId);
 
 			while (node != null)
