@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using LORNEREX.Runtime.BehaviourEditor;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
+using UnityEngine;
 using Xunit;
 using static Game.Tests.Editor.EditorJobsTests;
 
@@ -65,6 +66,30 @@ namespace Game.Tests.Editor
 
             Assert.Equal(Nodes.Single().Id, entry.ConnectedPoint);
             Assert.Equal(Selected.Robot.Hsm.Nodes.Single().ID, Selected.Robot.Hsm.EnterNode);
+        }
+
+        [Fact]
+        public void ALinkOnAnEventTheUnitLacksLeavesTheSavesOtherLinks()
+        {
+            OpenEditor();
+            Click(Editor, "_createNodeButton");
+            Click(Editor, "_createNodeButton");
+            var (scout, defence, gate) = (Nodes[0], Nodes[1], Nodes[2]);
+            defence.View.SetPosition(scout.View.Position + new Vector2(600, 0));
+            gate.View.SetPosition(scout.View.Position + new Vector2(600, -600));
+            Connect(scout, defence);
+            Connect(gate, defence);
+            string scheme = Describe(Graph());
+            SaveAs("Unknown");
+            var document = XDocument.Load(SavePath("Unknown"));
+            var label = document.Descendants().First(e => e.Name.LocalName == "EdgeLabel" && e.Value.Contains("Navigation.MoveCompleted"));
+            label.Value = label.Value.Replace("Navigation.MoveCompleted", "Nowhere.Signal");
+            document.Save(SavePath("Unknown"));
+
+            Click(Editor, "_loadButton");
+            Click(Field<List<SaveInfoView>>(Panel<LoadSchemaPanel>(), "_saveViews").Single(), "_clickButton");
+            // The link on the unknown event comes back on the editor's default event.
+            Assert.Equal(scheme, Describe(Graph()));
         }
     }
 

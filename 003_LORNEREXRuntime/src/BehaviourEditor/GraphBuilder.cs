@@ -133,11 +133,11 @@ namespace LORNEREX.Runtime.BehaviourEditor
                     string toId = to.Id;
                     ConnectionModel connection = _connectionsController.Connect(fromId, toId);
 
-                    // An unknown event stops the whole loop, so this transition keeps its
-                    // connection with no event and all later transitions are left unbuilt.
+                    // An unknown event leaves this transition's connection with no event; later
+                    // transitions are still built.
                     if (!_actionVariantsProvider.HasEvent(hsmConnection.EventName))
                     {
-                        return;
+                        continue;
                     }
                     connection.EventName = hsmConnection.EventName;
 
