@@ -110,7 +110,9 @@ namespace LORNEREX.Runtime.BehaviourEditor
         if (_editorHelper.IsRadialMenuOpened)
           return;
 
-        // Unlike finger panning, scrolling does not check for a null graph.
+        // Like finger panning, scrolling is skipped while no graph is loaded.
+        if (_graphProvider.Graph == null)
+          return;
         _graphProvider.Graph.OnGraphPointerScrolled(Input.mouseScrollDelta.y);
       }
     }
