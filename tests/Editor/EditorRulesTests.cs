@@ -91,6 +91,49 @@ namespace Game.Tests.Editor
             // The link on the unknown event comes back on the editor's default event.
             Assert.Equal(scheme, Describe(Graph()));
         }
+
+        [Fact]
+        public void ACommandAddedToALinkWithFewerCommandsThanTheLastIsEditedInItsOwnPlace()
+        {
+            OpenEditor();
+            Click(Editor, "_createNodeButton");
+            Click(Editor, "_createNodeButton");
+            var (scout, defence, gate) = (Nodes[0], Nodes[1], Nodes[2]);
+            defence.View.SetPosition(scout.View.Position + new Vector2(600, 0));
+            gate.View.SetPosition(scout.View.Position + new Vector2(600, -600));
+            Connect(scout, defence);
+            Connect(gate, defence);
+            ClickConnection(Connections.All.Single(connection => connection.FromNodeId == scout.Id));
+            Click(Editor, "_editButton");
+            var panel = Panel<PanelConnectionEditor>();
+            Click(panel, "_addCommandButton");
+            PickCommand("Weapon", "Activate");
+            Click(panel, "_addCommandButton");
+            PickCommand("Weapon", "Activate");
+            Click(panel, "_applyButton");
+
+            var link = Connections.All.Single(connection => connection.FromNodeId == gate.Id);
+            ClickConnection(link);
+            Click(Editor, "_editButton");
+            Click(panel, "_addCommandButton");
+            PickCommand("Weapon", "Activate");
+            Click(Field<List<IconsBlockView>>(panel, "_commandViews").Single(view => view.gameObject.activeSelf), "_button");
+            Click(panel, "_editCommandButton");
+            PickCommand("Scaner", "FindRivalByDistance", "max");
+            Click(panel, "_applyButton");
+            Assert.Equal(new[] { "Scaner.FindRivalByDistance(max)" }, link.Commands.Select(Text));
+        }
+
+        private void PickCommand(string module, string command, string parameter = null)
+        {
+            Pick("_moduleSelection", module);
+            Pick("_variantSelection", command);
+            if (parameter != null)
+            {
+                Pick("_variantSelection", parameter);
+            }
+            Click(Panel<PanelAddModule>(), "_saveButton");
+        }
     }
 
     /// <summary>A save the game wrote before saves had metadata, found when the level starts.</summary>

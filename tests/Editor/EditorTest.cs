@@ -123,7 +123,7 @@ namespace Game.Tests.Editor
             Click(Panel<PanelAddModule>(), "_saveButton");
         }
 
-        private void Pick(string picker, string variant)
+        protected void Pick(string picker, string variant)
         {
             var state = Field<ModuleSelectionState>(Panel<PanelAddModule>(), picker);
             int index = Field<List<(string variant, string text, Sprite icon)>>(state, "_variants").FindIndex(v => v.variant == variant);

@@ -433,10 +433,22 @@ namespace LORNEREX.Runtime.BehaviourEditor
                 OnModuleSelected = model =>
                 {
                     var data = model.Data;
-                    SpawnNewView(data);
-                    // The view is spawned before the command is added, so view index i lines up
-                    // with command index i.
-                    _connectionsController.SelectedCondition.Commands.Add(data);
+                    var commands = _connectionsController.SelectedCondition.Commands;
+                    if (commands.Count < _commandViews.Count)
+                    {
+                        var blockView = _commandViews[commands.Count];
+                        blockView.Show();
+                        blockView.Subscribe(_ => SelectCommand(blockView, data));
+                        _iconsBlocksBuilder.InitializeCommand(data, blockView);
+                        _emptyCommandsPlaceholder.SetActive(false);
+                    }
+                    else
+                    {
+                        SpawnNewView(data);
+                    }
+                    // The view at the command's index is reused or spawned before the command is
+                    // added, so view index i lines up with command index i.
+                    commands.Add(data);
                 }
             });
         }
@@ -461,6 +473,7 @@ namespace LORNEREX.Runtime.BehaviourEditor
                     // and commands share the same order.
                     int index = _commandViews.IndexOf(_selectedView);
                     list[index] = model.Data;
+                    _selectedData = model.Data;
                     _iconsBlocksBuilder.InitializeCommand(model.Data, _selectedView);
                     // This adds another subscription that carries the new data, so _selectedData
                     // for this view is refreshed on the next click.
