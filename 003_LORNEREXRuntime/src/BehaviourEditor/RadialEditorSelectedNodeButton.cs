@@ -24,7 +24,8 @@ namespace LORNEREX.Runtime.BehaviourEditor
     public void OnPointerEnter(PointerEventData eventData)
     {
       transform.localScale = _enteredScale;
-      _tipParent.SetActive(true);
+      if (_tipParent != null)
+        _tipParent.SetActive(true);
       IsEntered = true;
 
       Menu.SetAction(ActionType);
