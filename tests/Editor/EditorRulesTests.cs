@@ -136,7 +136,7 @@ namespace Game.Tests.Editor
         }
     }
 
-    /// <summary>A save the game wrote before saves had metadata, found when the level starts.</summary>
+    /// <summary>A save the game wrote before saves had metadata, found when the level starts beside a cut-off save.</summary>
     public class OlderSaveTests : EditorTest
     {
         private const string Legacy = "Autoborder_638000000000000000";
@@ -144,6 +144,7 @@ namespace Game.Tests.Editor
         protected override void BeforeStart()
         {
             Directory.CreateDirectory(SchemeSavesNames.SchemesDirectoryPath);
+            File.WriteAllText(SavePath("Cut"), "<graphml><graph");
             File.WriteAllText(SavePath(Legacy),
                 "<graphml xmlns=\"http://graphml.graphdrawing.org/xmlns\" xmlns:y=\"http://www.yworks.com/xml/graphml\" SchemeName=\"Old\">" +
                 "<graph edgedefault=\"directed\" id=\"G\"><node id=\"start\"><data key=\"d6\"><y:GenericNode configuration=\"com.yworks.bpmn.Event.withShadow\"><y:NodeLabel/></y:GenericNode></data></node>" +

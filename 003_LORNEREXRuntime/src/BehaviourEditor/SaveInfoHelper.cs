@@ -63,8 +63,16 @@ namespace LORNEREX.Runtime.BehaviourEditor
       }
       
       var fileName = Path.GetFileNameWithoutExtension(savePath);
-      // Loads the whole XML; a malformed file throws here instead of returning false.
-      var document = System.Xml.Linq.XDocument.Load(savePath);
+      // Loads the whole XML; a malformed file is rejected.
+      System.Xml.Linq.XDocument document;
+      try
+      {
+        document = System.Xml.Linq.XDocument.Load(savePath);
+      }
+      catch (System.Xml.XmlException)
+      {
+        return false;
+      }
       var root = document.Root;
       
       if (_metaDataInjector.ContainsMetaData(document))
