@@ -100,7 +100,7 @@ namespace LORNEREX.Runtime.Core.CodeBase.Runtime.Tools
             List<ServerAwardModel> awards = await _requests.GetAwardsAsync(cts.Token);
             foreach (int awardId in receivedRewards)
             {
-                ServerAwardModel award = awards.FirstOrDefault(x => x.Id == awardId);
+                ServerAwardModel award = awards?.FirstOrDefault(x => x.Id == awardId);
                 // Only awards tied to an instrument unlock a tool; awards without an InstrumentId
                 // are skipped.
                 if (award is not null && award.InstrumentId.HasValue)
