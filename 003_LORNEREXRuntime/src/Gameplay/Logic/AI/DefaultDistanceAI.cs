@@ -56,6 +56,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                     if (Target == null || !IsAttack)
                     {
                         Movement.SetMovementType(EnemyMovementType.ToBase);
+                        Weapon.SetFiring(false, Target);
                     }
 
                     return TaskStatus.Success;
@@ -71,8 +72,8 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                         StartLookAt(Target.transform);
                     }
 
-                    // Passing the range flag starts or stops firing every pass, so there is no
-                    // separate stop call.
+                    // Passing the range flag starts or stops firing every pass while a target is
+                    // held.
                     Weapon.SetFiring(IsInAttackRange, Target);
                     return TaskStatus.Success;
                 })
