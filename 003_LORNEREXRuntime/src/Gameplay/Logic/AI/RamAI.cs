@@ -86,6 +86,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                     if (!IsInAttackRange)
                     {
                         StopLookAt();
+                        MeleeWeapon.SetFiring(false);
                         return TaskStatus.Success;
                     }
 
