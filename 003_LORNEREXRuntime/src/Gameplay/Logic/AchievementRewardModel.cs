@@ -52,7 +52,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic
 
         /// <summary> Check that reward exist or not </summary>
         public static bool HasAnyReward(this AchievementRewardModel reward) =>
-            reward.HasExpReward || reward.HasAbilityReward();
+            reward.HasExpReward || reward.HasAbilityReward() || reward.HasToolReward;
 
         /// <summary> Check that Active or Passive reward exist </summary>
         public static bool HasAbilityReward(this AchievementRewardModel reward) =>
