@@ -161,8 +161,8 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Battlefield.Grid
             // Must be cleared before ShowHighlight, which only starts an animation when no
             // coroutine is stored.
             _fadeCoroutine = null;
-            // A unit queued during the hide wins over the one handed in by AnimateShow.
-            if (_nextUnit == null)
+            // A request queued during the hide wins over the unit handed in by AnimateShow.
+            if (!_hasNextUnit && nextUnit != null)
             {
                 _nextUnit = nextUnit;
             }
