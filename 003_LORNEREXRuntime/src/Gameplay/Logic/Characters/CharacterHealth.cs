@@ -93,10 +93,10 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Characters
             if (Current.IsZero() || UnKillable || !_pauseService.CanInteract || _pauseService.IsPaused)
                 return 0;
 
-            float prevValue = Current;
+            float prevValue = _currentHP;
             // The upper clamp is MaxHP + Defence, so negative damage can heal above MaxHP.
-            Current = Mathf.Clamp(Current - damage, 0, MaxHP + Defence);
-            float damageReal = prevValue - Current;
+            Current = Mathf.Clamp(_currentHP - damage, 0, MaxHP + Defence);
+            float damageReal = prevValue - _currentHP;
 
             // The raw damage is recorded, not the clamped amount actually removed.
             DamageTaken = damage;
