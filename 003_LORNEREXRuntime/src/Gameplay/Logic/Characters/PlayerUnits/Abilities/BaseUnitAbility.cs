@@ -121,8 +121,8 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits.Abilities
             // dropped without OnReloaded.
             if (_currentState == AbilityState.InProgress)
                 OnDeactivated();
-            else
-                _coroutine = null;
+
+            _coroutine = null;
 
             // Leaves the ability available at once and raises Unlocked even if it was already
             // available.
