@@ -29,7 +29,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits.Attack
             var spentPath = 1f - remainingDistance / fullDistance;
             // The height curve value at that progress is added on top of a straight descent toward
             // the target height.
-            var bezierY = Mathf.Lerp(transform.position.y, Target.y, spentPath) + _heightCurve.Evaluate(spentPath);
+            var bezierY = Mathf.Lerp(StartPoint.y, Target.y, spentPath) + _heightCurve.Evaluate(spentPath);
             return new Vector3(nextPosition.x, bezierY, nextPosition.y);
         }
 
