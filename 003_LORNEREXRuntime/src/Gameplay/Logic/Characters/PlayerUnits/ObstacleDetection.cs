@@ -23,9 +23,9 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits
         private float _timer;
         public float Distance;
         /// <summary>
-        /// Room for one hit only, so just the first overlapping collider is seen.
+        /// Room for the robot's own collider plus one other, so an obstacle is still seen.
         /// </summary>
-        private readonly Collider[] _result = new Collider[1];
+        private readonly Collider[] _result = new Collider[2];
         private Collider _self_collider;
         private NavMeshAgent navMeshAgent;
         private BattleState _battleState;
@@ -116,8 +116,16 @@ namespace LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits
         {
             _self_collider = _robot.GetComponent<Collider>();
             int num = Physics.OverlapBoxNonAlloc(transform.position, _size/1.5f, _result, transform.rotation, _layerMask);
-            // Counts as a collision only if the single found collider is not the robot's own.
-            _isCollision = num != 0 && _self_collider != _result[0];
+            // Counts as a collision only if a found collider is not the robot's own.
+            _isCollision = false;
+            for (int i = 0; i < num; i++)
+            {
+                if (_result[i] != _self_collider)
+                {
+                    _isCollision = true;
+                    break;
+                }
+            }
         }
 
         private (bool, bool) HitBorder(Vector3 newPosition)
