@@ -67,8 +67,8 @@ namespace LORNEREX.Runtime.Gameplay.Logic
                 }
             }
 
-            // Walkable maps to the has-unit material; NonWalkable has no entry, so looking it up
-            // would throw.
+            // Walkable maps to the has-unit material; NonWalkable has no entry, so the highlight
+            // falls back to that same material.
             _highlightMaterialsDict = new()
             {
                 { GridCellState.Walkable, _gridHasUnitHighlightMaterial },
@@ -115,7 +115,8 @@ namespace LORNEREX.Runtime.Gameplay.Logic
                 overrideCellState != GridCellState.None ? _highlightMaterialsDict[overrideCellState] :
                 _levelGrid.HasUnitAt(new Vector2Int(x, y)) ? _gridHasUnitHighlightMaterial :
                 _levelGrid.AllowSpawnAll ? _gridPlayerSpawnHighlightMaterial :
-                _highlightMaterialsDict[_levelGrid.Grid[x, y]];
+                _highlightMaterialsDict.TryGetValue(_levelGrid.Grid[x, y], out var cellMaterial) ? cellMaterial :
+                _gridHasUnitHighlightMaterial;
         }
 
         public void ShowHighlight(Vector2Int pos, GridCellState overrideCellState = GridCellState.None) =>
