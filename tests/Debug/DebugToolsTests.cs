@@ -3,6 +3,7 @@ using Game.Tests.Level;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
 using LORNEREX.Runtime.Gameplay.Saves;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
+using LORNEREX.Runtime.UI.Windows;
 using LORNEREX.Runtime.UI.Windows.MainMenu;
 using UnityEngine;
 using Xunit;
@@ -38,7 +39,7 @@ namespace Game.Tests.DebugTools
         }
 
         [Fact]
-        public void The_level_overlay_lists_its_panels_and_the_cheats_change_honey_and_waves()
+        public void The_level_overlay_lists_its_panels_and_the_cheats_change_honey_and_waves_and_end_the_battle()
         {
             StartLevel();
             CloseTutorials();
@@ -58,6 +59,16 @@ namespace Game.Tests.DebugTools
             int wave = Scene.Resolve<IWaveController>().Wave;
             Press("Next wave");
             Assert.Equal(wave + 1, Scene.Resolve<IWaveController>().Wave);
+
+            // In a wave, a loss pressed while a win waits out its delay replaces it.
+            bool lost = false;
+            Battle.GameLose += () => lost = true;
+            StartWave();
+            CloseTutorials();
+            Press("Win");
+            Press("Lose");
+            Assert.True(RunUntil(() => { CloseTutorials(); return Windows.IsCurrent<GameResultWindow>(); }, 10));
+            Assert.True(lost);
         }
     }
 }

@@ -348,6 +348,11 @@ namespace LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle
 
         public void StopGameOver()
         {
+            if (_gameOverCoroutine is not null)
+            {
+                _isGameOver = false;
+                _pauseService.CanInteract = true;
+            }
             _coroutineRunner.StopCoroutine(_gameOverCoroutine);
             _gameOverCoroutine = null;
         }
