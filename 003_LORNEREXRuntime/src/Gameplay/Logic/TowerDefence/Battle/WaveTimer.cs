@@ -37,6 +37,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle
         {
             // Reset comes first so counting starts from zero.
             Reset();
+            Stop();
             Start();
         }
 
