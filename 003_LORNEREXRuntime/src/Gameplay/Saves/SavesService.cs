@@ -41,7 +41,9 @@ public class SavesService : IInitializable
         public void ResetProgress()
         {
             PlayerInfo = new PlayerInfo();
+            PlayerInfo.AddGameInfo(new GameInfo());
             FillMissingLevels(PlayerInfo);
+            UpdateGameInfo();
             Save();
         }
 
