@@ -57,6 +57,13 @@ namespace Game.Tests.Infrastructure
             container.Resolve<IDataService>().Save(SaveKeys.BackendDataNameKey, user);
             ResetWorld();
 
+            // A token request that cannot reach the server keeps the player's credentials.
+            (auth, _) = Backend(ClosedPort);
+            Assert.Equal(ELoginResult.Failure, Run(auth.TryAuthorizeAsync(default)));
+            Assert.Equal(user.UserId, auth.UserData?.UserId);
+            Assert.True(PlayerPrefsStorage.TryGet("playerID", out string storedId) && storedId == user.UserId);
+            ResetWorld();
+
             (auth, _) = Backend();
             Assert.False(auth.IsAuthorized);
             Assert.Equal(ELoginResult.Success, Run(auth.TryAuthorizeAsync(default)));

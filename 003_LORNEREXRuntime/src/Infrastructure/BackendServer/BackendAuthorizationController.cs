@@ -32,6 +32,8 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
     {
         private readonly string _dataKey;
         private readonly BackendUrlSettings _urlSettings;
+        private bool _tokenRefused;
+        private bool _isRequestingNewUser;
         
         private readonly ApplicationData _applicationData;
         private readonly IDataService _dataService;
@@ -110,11 +112,12 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
 
             var result = await IssueTokenAsync(cancellationToken);
 
-            // If the token is refused or already expired, the credentials are dropped and a fresh
-            // player is registered. This call still reports Failure.
+            // If the server refuses the token, the credentials are dropped and a fresh player is
+            // registered once. This call still reports Failure.
             if (result == ELoginResult.Failure || !IsValidToken()) 
             {
-                await RequestNewUserData(cancellationToken);
+                if (_tokenRefused && !_isRequestingNewUser)
+                    await RequestNewUserData(cancellationToken);
                 return ELoginResult.Failure;
             }
 
@@ -171,7 +174,15 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
             PlayerPrefsStorage.Set("playerID", null);
             PlayerPrefsStorage.Set("playerSecret", null);
 
-            await TryAuthorizeAsync(cancellationToken);
+            _isRequestingNewUser = true;
+            try
+            {
+                await TryAuthorizeAsync(cancellationToken);
+            }
+            finally
+            {
+                _isRequestingNewUser = false;
+            }
         }
 
         public void AddAuthorizationHeaders(UnityWebRequest request)
@@ -298,6 +309,7 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
 
         private async UniTask<ELoginResult> IssueTokenAsync(CancellationToken cancellationToken)
         {
+            _tokenRefused = false;
             if (UserData == null || UserData.UserId.IsNullOrEmpty() || UserData.PlayerSecret.IsNullOrEmpty())
             {
                 LogService.Log<BackendAuthorizationController>("Can't issue user token. UserData is invalid.", LogLevel.Error);
@@ -321,6 +333,7 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
             }
             catch (UnityWebRequestException e)
             {
+                _tokenRefused = IsRefusal(request);
                 // A 404 is not logged as an exception but is still logged as an error below.
                 if (request.responseCode != (long)HttpStatusCode.NotFound)
                 {
@@ -344,6 +357,7 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
 
             if (request.result != UnityWebRequest.Result.Success)
             {
+                _tokenRefused = IsRefusal(request);
                 LogService.Log<BackendAuthorizationController>("Token issue failed. Reason: unsuccessful request result.\n" +
                                                                UnityWebRequestLogHelper.GetMessage(request), LogLevel.Error);
                 return ELoginResult.Failure;
@@ -359,6 +373,7 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
 
             if (string.IsNullOrEmpty(UserData.Token) || UserData.TokenExpiration <= _dateTimeProvider.Now)
             {
+                _tokenRefused = true;
                 return ELoginResult.Failure;
             }
 
@@ -394,6 +409,12 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
             // The expiry must be strictly later than now, so a token expiring this instant is
             // already invalid.
             return UserData != null && !string.IsNullOrEmpty(UserData.Token) && UserData.TokenExpiration > _dateTimeProvider.Now;
+        }
+
+        private static bool IsRefusal(UnityWebRequest request)
+        {
+            return request.result == UnityWebRequest.Result.ProtocolError
+                   && request.responseCode < (long)HttpStatusCode.InternalServerError;
         }
     }
 }
