@@ -461,7 +461,7 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
 
             List<ActivityData> activityList =
                 JsonConvert.DeserializeObject<List<ActivityData>>(request.downloadHandler.text);
-            ActivityData resultActivity = activityList[0];
+            ActivityData resultActivity = activityList?.FirstOrDefault();
 
             Logger.Log<BackendRequestsWrapper>(
                 $"ActivityResponse: id: {resultActivity?.Id} score: {resultActivity?.Scores ?? 0f}",
