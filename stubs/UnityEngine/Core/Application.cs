@@ -11,6 +11,7 @@ namespace UnityEngine
         LinuxEditor = 16, WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20, PS4 = 25, XboxOne = 27,
         tvOS = 31, Switch = 32, Stadia = 34, GameCoreXboxSeries = 36, GameCoreXboxOne = 37, PS5 = 38, LinuxServer = 42, WindowsServer = 43, OSXServer = 44,
     }
+    public enum OperatingSystemFamily { Other = 0, MacOSX = 1, Windows = 2, Linux = 3 }
     public enum SystemLanguage
     {
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish,
@@ -144,6 +145,8 @@ namespace UnityEngine
         public static string deviceName { get; set; } = Environment.MachineName;
         public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
         public static string operatingSystem => RuntimeInformation.OSDescription;
+        public static OperatingSystemFamily operatingSystemFamily => OperatingSystem.IsWindows() ? OperatingSystemFamily.Windows
+            : OperatingSystem.IsMacOS() ? OperatingSystemFamily.MacOSX : OperatingSystem.IsLinux() ? OperatingSystemFamily.Linux : OperatingSystemFamily.Other;
         public static int processorCount => Environment.ProcessorCount;
         public static string processorType => RuntimeInformation.ProcessArchitecture.ToString();
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));

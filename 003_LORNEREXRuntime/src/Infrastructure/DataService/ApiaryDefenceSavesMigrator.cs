@@ -52,7 +52,7 @@ namespace LORNEREX.Runtime.Infrastructure.DataService
                 // because those keys come from the old game's prefs.
                 if (Application.platform == RuntimePlatform.LinuxPlayer)
                     MigrateLinuxPrefs();
-                else
+                else if (SystemInfo.operatingSystemFamily == OperatingSystemFamily.Windows)
                     MigrateWinPrefs();
 
                 PlayerPrefsStorage.TryGet("playerID", out string playerId);
@@ -250,8 +250,8 @@ namespace LORNEREX.Runtime.Infrastructure.DataService
             string oldProjectVersionPath = Path.Combine(Directory.GetParent(Application.persistentDataPath).FullName, OldProjectName);
             string oldFilesDirectory = Path.Combine(oldProjectVersionPath, "UserSchemes");
 
-            // With no old game folder there is nothing to migrate, and the flag is still set.
-            if (!Directory.Exists(oldProjectVersionPath))
+            // With no old game folder or schemes folder there is nothing to migrate, and the flag is still set.
+            if (!Directory.Exists(oldProjectVersionPath) || !Directory.Exists(oldFilesDirectory))
             {
                 FinalizeMigration();
                 return;
