@@ -66,8 +66,10 @@ namespace LORNEREX.Runtime.Infrastructure.Services.EventBusService
             subscribers.Cleanup();
             subscribers.Executing = true;
 
-            foreach (ISubscriber subscriber in subscribers.List)
+            int count = subscribers.List.Count;
+            for (int i = 0; i < count; i++)
             {
+                ISubscriber subscriber = subscribers.List[i];
                 // Entries nulled by an unsubscribe during this raise are skipped.
                 if (subscriber == null)
                     continue;
