@@ -43,6 +43,10 @@ namespace LORNEREX.Runtime.Music.Services
                 // Cancels a running crossfade so it cannot later swap the elements or overwrite
                 // this volume.
                 _coroutineRunner.StopCoroutine(_transitionCoroutine);
+                if (_additionalElement != null)
+                {
+                    TurnOffAdditionalSoundElement();
+                }
                 _mainThemeSound.Play(clip.AudioClip, clip.Volume, clip.IsLoop);
             }
         }
