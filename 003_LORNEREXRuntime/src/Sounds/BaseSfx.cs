@@ -29,6 +29,9 @@ namespace LORNEREX.Runtime.Sounds
             AudioSource.clip = clipContainer.AudioClip;
             AudioSource.volume = clipContainer.Volume;
             AudioSource.loop = clipContainer.IsLoop;
+            AudioSource.spatialize = false;
+            AudioSource.spatialBlend = 0f;
+            AudioSource.pitch = 1f;
             IsCanChangePitch = clipContainer.IsCanChangePitch;
             Id = soundsID;
         }
@@ -37,8 +40,7 @@ namespace LORNEREX.Runtime.Sounds
         {
             Init(soundsID, clipContainer);
             
-            // Positioned sounds switch to full 3D blend; the plain Init does not reset these, so a
-            // reused instance may keep 3D settings.
+            // Positioned sounds switch to full 3D blend; the plain Init resets these to 2D.
             AudioSource.spatialize = true;
             AudioSource.spatialBlend = 1f;
             
