@@ -263,6 +263,7 @@ namespace LORNEREX.Runtime.Sounds
         public void ResetAllSfx()
         {
             _sfxFactory.ClearSfx();
+            _gameObjectLoopingSfxs.Clear();
         }
 
         /// <summary>
