@@ -82,13 +82,14 @@ namespace LORNEREX.Runtime.Statistics
 
             _lastUpdateTime = Time.realtimeSinceStartup;
             int wavesCompleted = _statistics.GetSessionValue(WavesCompletedStatKey);
-            // These values are not flushed with PlayerPrefs.Save here, so they rely on Unity
-            // writing PlayerPrefs itself.
+            // These values are flushed with PlayerPrefs.Save below, so they survive an unclean
+            // quit.
             PlayerPrefs.SetString(LastSessionKey, "true");
             // The duration is seconds since startup with two decimals, such as "123.45". Up to
             // about 5 seconds of the session may go unsaved.
             PlayerPrefs.SetString(SessionDurationKey, Time.realtimeSinceStartup.ToString("F2"));
             PlayerPrefs.SetString(WavesCompletedKey, wavesCompleted.ToString());
+            PlayerPrefs.Save();
         }
 
         private void OnApplicationPause(bool pause)
