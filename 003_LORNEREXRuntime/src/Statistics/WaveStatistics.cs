@@ -24,6 +24,7 @@ namespace LORNEREX.Runtime.Statistics
 
         private List<WaveStatisticData> _history = new List<WaveStatisticData>();
         private string _levelPlaythroughGUID;
+        private readonly List<Action> _healthHandlerRemovers = new List<Action>();
 
         private readonly LevelGrid _levelGrid;
         private readonly BattleState _battleState;
@@ -76,6 +77,14 @@ namespace LORNEREX.Runtime.Statistics
         {
             _battleState.OnWaveStarted -= OnWaveStarted;
             _battleState.OnWaveStopped -= OnWaveStopped;
+            RemoveHealthHandlers();
+        }
+
+        private void RemoveHealthHandlers()
+        {
+            foreach (var remove in _healthHandlerRemovers)
+                remove();
+            _healthHandlerRemovers.Clear();
         }
 
         /// <summary>
@@ -84,6 +93,7 @@ namespace LORNEREX.Runtime.Statistics
         /// </summary>
         private void OnWaveStarted()
         {
+            RemoveHealthHandlers();
             int tries = 0;
             if (_history.Count > 0)
             {
@@ -120,6 +130,7 @@ namespace LORNEREX.Runtime.Statistics
         /// </summary>
         private void OnWaveStopped()
         {
+            RemoveHealthHandlers();
             Data.BaseHealthLeft = _savesService.GameInfo.PlayerBaseHealth;
             int index = _waveController.FullWaveIndex;
             if (index < _history.Count)
@@ -186,9 +197,11 @@ namespace LORNEREX.Runtime.Statistics
                 UpgradeLevel = unit.Config.Level
             };
 
-            // The handler keeps writing into this info after the wave ends and is never removed
-            // here.
-            unit.Health.OnCurrentHPChanged += () => info.CurrentHealth = unit.Health.Current;
+            // The handler keeps writing into this info until the wave stops or a new record
+            // starts.
+            void OnHpChanged() => info.CurrentHealth = unit.Health.Current;
+            unit.Health.OnCurrentHPChanged += OnHpChanged;
+            _healthHandlerRemovers.Add(() => unit.Health.OnCurrentHPChanged -= OnHpChanged);
 
             Data.UnitInfos.Add(id, info);
         }
