@@ -190,6 +190,7 @@ namespace LORNEREX.Runtime.UI.HUD
             }
 
             _selectedUnit = null;
+            Disable();
         }
 
 
