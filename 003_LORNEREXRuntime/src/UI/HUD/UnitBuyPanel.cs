@@ -118,17 +118,16 @@ namespace LORNEREX.Runtime.UI.HUD
 
       private void OnSelected(PlayerUnitConfig unitConfig)
       {
-         _unitConfig = unitConfig;
-         
          // The current selection is dropped first so the details panel closes before placement
          // begins.
          _unitSelection.UnselectUnit();
 
-         // The config is kept even when it cannot be afforded, so a later placement charges this
-         // unit's price.
-         if(!Honey.CanBuy(_unitConfig.Price))
+         // The config is kept only when it can be afforded, so a later placement charges the
+         // placed unit's price.
+         if(!Honey.CanBuy(unitConfig.Price))
             return;
          
+         _unitConfig = unitConfig;
          _unitPlacement.StartPlacement(_unitConfig);
          _soundService.PlayShotSound(SoundsID.Purchase);
 
