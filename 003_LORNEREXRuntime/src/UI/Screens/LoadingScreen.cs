@@ -26,6 +26,7 @@ namespace LORNEREX.Runtime.UI.Screens
 
         public void Show()
         {
+            StopAllCoroutines();
             _canvas.enabled = true;
             _canvasGroup.alpha = 1f;
             // Keeps the icon animating while it is shown; it is culled again after the fade.
