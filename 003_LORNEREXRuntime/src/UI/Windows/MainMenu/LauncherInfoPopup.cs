@@ -52,11 +52,14 @@ namespace LORNEREX.Runtime.UI.Windows.MainMenu
             _data = data;
             _isVisible = true;
             base.Open();
-            // The yes button is only hidden here, never shown again, so the same object keeps it
-            // hidden after an installed open.
+            // The yes button is hidden for an installed open and shown again otherwise.
             if (_data.IsInstalled)
             {
                 _yesButton.Hide();
+            }
+            else
+            {
+                _yesButton.Show();
             }
             
             // Rebuilds the layout after the button change so the popup resizes.
