@@ -36,8 +36,6 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                     if (Target == null && !IsAttack)
                     {
                         Movement.SetMovementType(EnemyMovementType.ToBase);
-                        // Firing is stopped only on this low-health path; the healthy path changes
-                        // only movement.
                         Weapon.SetFiring(false);
                     }
                     return TaskStatus.Success;
@@ -51,6 +49,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                     if (Target == null && !IsAttack)
                     {
                         Movement.SetMovementType(EnemyMovementType.ToBase);
+                        Weapon.SetFiring(false);
                     }
                     return TaskStatus.Success;
                 })

@@ -55,6 +55,7 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                     if (Target == null && !IsAttack)
                     {
                         Movement.SetMovementType(EnemyMovementType.ToBase);
+                        Weapon.SetFiring(false);
                     }
 
                     return TaskStatus.Success;
