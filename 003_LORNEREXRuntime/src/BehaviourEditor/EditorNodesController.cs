@@ -142,8 +142,9 @@ namespace LORNEREX.Runtime.BehaviourEditor
 			nodeView.Refresh();
 			UpdateChildHierarchyLevel(node);
 
-			// All three entries are rebuilt because the node's ancestor chain changed. The caches
-			// of deeper descendants are not touched here.
+			// All three entries are rebuilt because the node's ancestor chain changed. Deeper
+			// descendants' entries are dropped in UpdateChildHierarchyLevel and rebuilt on their next
+			// query.
 			UpdateParentsCache(prevParentId);
 			UpdateParentsCache(newParentId);
 			UpdateParentsCache(nodeId);
@@ -195,6 +196,7 @@ namespace LORNEREX.Runtime.BehaviourEditor
 			foreach (EditorNode child in _database.GetChildren(node.Id))
 			{
 				child.HierarchyLevel = (ushort)(node.HierarchyLevel + 1);
+				_parentsCache.Remove(child.View.GraphInternalId);
 				UpdateChildHierarchyLevel(child);
 			}
 		}
