@@ -205,13 +205,7 @@ namespace Game.Tests.Editor
         public void LinksAfterOneOnTheDefaultEventComeBackWhenTheEditorIsReopened()
         {
             OpenEditor();
-            Click(Editor, "_createNodeButton");
-            Click(Editor, "_createNodeButton");
-            var (scout, defence, gate) = (Nodes[0], Nodes[1], Nodes[2]);
-            defence.View.SetPosition(scout.View.Position + new Vector2(600, 0));
-            gate.View.SetPosition(scout.View.Position + new Vector2(600, -600));
-            Connect(scout, defence);
-            Connect(gate, defence);
+            var (_, _, gate) = TwoLinksIntoOneNode();
             ClickConnection(Connections.All.Single(connection => connection.FromNodeId == gate.Id));
             Click(Editor, "_editButton");
             Choose(Panel<PanelConnectionEditor>(), "_eventModuleName", "_moduleOptions", "Weapon");

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using LORNEREX.Runtime.BehaviourEditor;
 using LORNEREX.Runtime.Infrastructure.AssetManagement;
-using UnityEngine;
 using Xunit;
 using static Game.Tests.Editor.EditorJobsTests;
 
@@ -72,13 +71,7 @@ namespace Game.Tests.Editor
         public void ALinkOnAnEventTheUnitLacksLeavesTheSavesOtherLinks()
         {
             OpenEditor();
-            Click(Editor, "_createNodeButton");
-            Click(Editor, "_createNodeButton");
-            var (scout, defence, gate) = (Nodes[0], Nodes[1], Nodes[2]);
-            defence.View.SetPosition(scout.View.Position + new Vector2(600, 0));
-            gate.View.SetPosition(scout.View.Position + new Vector2(600, -600));
-            Connect(scout, defence);
-            Connect(gate, defence);
+            TwoLinksIntoOneNode();
             string scheme = Describe(Graph());
             SaveAs("Unknown");
             var document = XDocument.Load(SavePath("Unknown"));
@@ -96,13 +89,7 @@ namespace Game.Tests.Editor
         public void ACommandAddedToALinkWithFewerCommandsThanTheLastIsEditedInItsOwnPlace()
         {
             OpenEditor();
-            Click(Editor, "_createNodeButton");
-            Click(Editor, "_createNodeButton");
-            var (scout, defence, gate) = (Nodes[0], Nodes[1], Nodes[2]);
-            defence.View.SetPosition(scout.View.Position + new Vector2(600, 0));
-            gate.View.SetPosition(scout.View.Position + new Vector2(600, -600));
-            Connect(scout, defence);
-            Connect(gate, defence);
+            var (scout, _, gate) = TwoLinksIntoOneNode();
             ClickConnection(Connections.All.Single(connection => connection.FromNodeId == scout.Id));
             Click(Editor, "_editButton");
             var panel = Panel<PanelConnectionEditor>();

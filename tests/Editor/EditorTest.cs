@@ -154,6 +154,19 @@ namespace Game.Tests.Editor
             Frames(1);
         }
 
+        /// <summary>Two new nodes beside the first, each of the other two linked into the second on the default event.</summary>
+        protected (EditorNode scout, EditorNode defence, EditorNode gate) TwoLinksIntoOneNode()
+        {
+            Click(Editor, "_createNodeButton");
+            Click(Editor, "_createNodeButton");
+            var (scout, defence, gate) = (Nodes[0], Nodes[1], Nodes[2]);
+            defence.View.SetPosition(scout.View.Position + new Vector2(600, 0));
+            gate.View.SetPosition(scout.View.Position + new Vector2(600, -600));
+            Connect(scout, defence);
+            Connect(gate, defence);
+            return (scout, defence, gate);
+        }
+
         /// <summary>A click on the graph at the middle of the connection.</summary>
         protected void ClickConnection(ConnectionModel connection)
         {
