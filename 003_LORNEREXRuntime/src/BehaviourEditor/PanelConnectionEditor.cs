@@ -149,18 +149,7 @@ namespace LORNEREX.Runtime.BehaviourEditor
             // only when the list is longer than the pool, and any leftover views are hidden.
             for (; i < model.Commands.Count; i++)
             {
-                var data = model.Commands[i];
-                if (i >= _commandViews.Count)
-                {
-                    SpawnNewView(data);
-                }
-
-                var blockView = _commandViews[i];
-                blockView.Show();
-                // Subscribe is called again here, even for a view that SpawnNewView has just
-                // subscribed.
-                blockView.Subscribe(_ => SelectCommand(blockView, data));
-                _iconsBlocksBuilder.InitializeCommand(data, blockView);
+                ShowCommandView(i, model.Commands[i]);
             }
 
             for (; i < _commandViews.Count; i++)
@@ -414,6 +403,21 @@ namespace LORNEREX.Runtime.BehaviourEditor
             Close();
         }
 
+        private void ShowCommandView(int index, ParseHelper.CommandData data)
+        {
+            if (index >= _commandViews.Count)
+            {
+                SpawnNewView(data);
+            }
+
+            var blockView = _commandViews[index];
+            blockView.Show();
+            // Subscribe is called again here, even for a view that SpawnNewView has just
+            // subscribed.
+            blockView.Subscribe(_ => SelectCommand(blockView, data));
+            _iconsBlocksBuilder.InitializeCommand(data, blockView);
+        }
+
         private void SpawnNewView(ParseHelper.CommandData data)
         {
             var view = _iconsBlocksBuilder.GetForView(_commandsParent, data);
@@ -434,20 +438,10 @@ namespace LORNEREX.Runtime.BehaviourEditor
                 {
                     var data = model.Data;
                     var commands = _connectionsController.SelectedCondition.Commands;
-                    if (commands.Count < _commandViews.Count)
-                    {
-                        var blockView = _commandViews[commands.Count];
-                        blockView.Show();
-                        blockView.Subscribe(_ => SelectCommand(blockView, data));
-                        _iconsBlocksBuilder.InitializeCommand(data, blockView);
-                        _emptyCommandsPlaceholder.SetActive(false);
-                    }
-                    else
-                    {
-                        SpawnNewView(data);
-                    }
                     // The view at the command's index is reused or spawned before the command is
                     // added, so view index i lines up with command index i.
+                    ShowCommandView(commands.Count, data);
+                    _emptyCommandsPlaceholder.SetActive(false);
                     commands.Add(data);
                 }
             });
