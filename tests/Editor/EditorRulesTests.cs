@@ -110,17 +110,6 @@ namespace Game.Tests.Editor
             Click(panel, "_applyButton");
             Assert.Equal(new[] { "Scaner.FindRivalByDistance(max)" }, link.Commands.Select(Text));
         }
-
-        private void PickCommand(string module, string command, string parameter = null)
-        {
-            Pick("_moduleSelection", module);
-            Pick("_variantSelection", command);
-            if (parameter != null)
-            {
-                Pick("_variantSelection", parameter);
-            }
-            Click(Panel<PanelAddModule>(), "_saveButton");
-        }
     }
 
     /// <summary>A save the game wrote before saves had metadata, found when the level starts beside a cut-off save.</summary>

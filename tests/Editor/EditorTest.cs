@@ -114,6 +114,12 @@ namespace Game.Tests.Editor
             Click(Editor, "_addModuleButton");
             Pick("_moduleSelection", eventModule);
             Pick("_variantSelection", eventName);
+            PickCommand(module, command, parameter);
+        }
+
+        /// <summary>Picks the command (and its parameter) in the open rule panel and saves it.</summary>
+        protected void PickCommand(string module, string command, string parameter = null)
+        {
             Pick("_moduleSelection", module);
             Pick("_variantSelection", command);
             if (parameter != null)
@@ -123,7 +129,7 @@ namespace Game.Tests.Editor
             Click(Panel<PanelAddModule>(), "_saveButton");
         }
 
-        protected void Pick(string picker, string variant)
+        private void Pick(string picker, string variant)
         {
             var state = Field<ModuleSelectionState>(Panel<PanelAddModule>(), picker);
             int index = Field<List<(string variant, string text, Sprite icon)>>(state, "_variants").FindIndex(v => v.variant == variant);
