@@ -231,6 +231,14 @@ namespace Game.Tests.Editor
             Assert.Equal("Autoborder", Level.Resolve<IGraphMetaDataInjector>().GetMetaData(document)["target"]);
             Assert.Equal(SavePath("Patrol"), Selected.Robot.SavePath);
             Assert.Equal("Patrol", Field<TMP_Text>(Editor, "_graphName").text);
+
+            // A save picked for overwriting and then left in its name pop-up stays when a new save is made.
+            Click(Editor, "_saveButton");
+            Click(Field<List<SaveInfoView>>(Panel<SaveSchemaPanel>(), "_saveViews").Single(), "_clickButton");
+            Click(Panel<PanelInputPopUp>(), "_closeButton");
+            SaveAs("Scout");
+            Assert.True(File.Exists(SavePath("Patrol")));
+            Assert.True(File.Exists(SavePath("Scout")));
         }
 
         [Fact]

@@ -113,6 +113,8 @@ namespace LORNEREX.Runtime.BehaviourEditor
     private void OnNewSaveClick()
     {
       SoundService.PlayShotSound(SoundsID.UIButtonClick);
+      // A save marked by a row whose name pop-up was closed is not overwritten by a new save.
+      _savesController.MarkSaveForOverride(null);
       ShowNameSelection(false);
     }
 
