@@ -1,4 +1,6 @@
 using System.IO;
+using System.Reflection;
+using CleverCrow.Fluid.BTs.Trees;
 using LORNEREX.Runtime.Gameplay.Logic;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
 using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
@@ -108,6 +110,23 @@ namespace Game.Tests.Level
             Assert.Equal(honeyBeforeWave, Honey);
             Assert.NotNull(UnitAt(Cell));
             Assert.Null(UnitAt(other));
+        }
+
+        [Fact]
+        public void An_enemy_that_walks_into_the_base_stops_deciding_once_it_is_dead()
+        {
+            StartLevel();
+            CloseTutorials();
+            StartWave();
+            Assert.True(RunUntil(() => { CloseTutorials(); return Characters.Registry.AllEnemies.Count > 0; }, 10));
+            var enemy = Characters.Registry.AllEnemies[0];
+            var tree = (BehaviorTree)enemy.AI.GetType().GetField("Tree", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(enemy.AI);
+            Assert.True(RunUntil(() => { CloseTutorials(); return enemy.Death.IsDead; }, 60));
+
+            int decisions = tree.TickCount;
+            RunUntil(() => false, 1);
+            Assert.True(enemy != null, "the dead enemy is still on its way into the base");
+            Assert.Equal(decisions, tree.TickCount);
         }
 
         [Fact]

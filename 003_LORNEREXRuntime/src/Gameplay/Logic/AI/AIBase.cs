@@ -88,11 +88,13 @@ namespace LORNEREX.Runtime.Gameplay.Logic.AI
                 // The damage is truncated to an int, so 2.9 deals 2.
                 _playerBase.DealDamageToBase((int)DamageToBase);
             }
-            // Replacing the actions with a no-op stops all behaviour after death.
+            // Replacing the actions with a no-op, and stopping Update for the AIs whose Tick runs
+            // a behaviour tree instead, stops all behaviour after death.
             Actions = new IUpdatableAction[]
             {
                 new NoneAction()
             };
+            enabled = false;
         }
 
         public IEnumerable<IUpdatableAction> GetActions() => Actions;
