@@ -119,10 +119,10 @@ namespace LORNEREX.Runtime.Gameplay.Logic
                 }
                 else if (_isAttacking)
                 {
-                    // Time.deltaTime is added once for each fixed-update wait, and that running
-                    // total is compared with AttackDuration.
-                    _attackTimer += Time.deltaTime;
+                    // Time.deltaTime is added after each attack step, once for each fixed-update
+                    // wait, and that running total is compared with AttackDuration.
                     ExecuteAttackBehavior();
+                    _attackTimer += Time.deltaTime;
                 }
                 else if (_isExitingField)
                 {
