@@ -57,11 +57,12 @@ app.MapGet("/player/{playerId}", (HttpRequest request, string playerId) => Autho
         ? Results.StatusCode(StatusCodes.Status403Forbidden)
         : Results.Json(new { player_id = player.Id, talent_id = store.Read(() => player.TalentId) })));
 
-// The browser sign-in cannot happen here: asking for the login link links the player to a Talent account.
+// The browser sign-in cannot happen here: asking for the login link links the player to a Talent account at once, and
+// the link given back is the redirect_uri that the sign-in would end on.
 app.MapGet("/auth/connect-talent", (HttpRequest request) => Authorized(request, player =>
 {
     store.Write(() => player.TalentId ??= "talent-" + player.Id);
-    return Results.Content("<html><body>Talent account linked.</body></html>", "text/html");
+    return Results.Text(request.Query["redirect_uri"].ToString(), "text/plain");
 }));
 
 app.MapPost("/talent-oauth/disconnect", (HttpRequest request) => Authorized(request, player =>

@@ -201,7 +201,7 @@ namespace Game.Tests.Infrastructure
             Assert.Equal(ELoginResult.Success, Run(talent.AuthorizeAsync(default)));
             string player = auth.UserData.UserId;
             Assert.Equal("talent-" + player, talent.TalentId);
-            Assert.StartsWith(StandIn + "/auth/connect-talent", Application.LastOpenedURL);
+            Assert.Equal("https://accounts.example/deeplink_redirect_complete", Application.LastOpenedURL);
             ResetWorld();
 
             container = Services();

@@ -52,6 +52,13 @@ namespace Game.Tests.Menu
             BearGender before = bears.GetGender(BearID.Programmer);
             Click(Lobby, "_selectRightSkinButton");
             Assert.NotEqual(before, bears.GetGender(BearID.Programmer));
+
+            // A bear with every ability locked shows its tools alone.
+            var beekeeper = bears.GetInfo(BearID.Beekeeper);
+            beekeeper.ActiveAbilities.ToList().ForEach(id => bears.LockActiveAbility(BearID.Beekeeper, id));
+            beekeeper.PassiveAbilities.ToList().ForEach(id => bears.LockPassiveAbility(BearID.Beekeeper, id));
+            Lobby.GetComponentsInChildren<ButtonBearSelect>().Single(b => b.Type == BearID.Beekeeper).Toggle.isOn = true;
+            Assert.Equal(beekeeper.Tools.Select(translator.GetToolName), CardNames());
         }
 
         [Fact]
@@ -145,7 +152,7 @@ namespace Game.Tests.Menu
             WaitUntil(() => Get<ITalentAuthorizationController>().IsAuthorized
                 && !Panels.IsVisible<LORNEREX.Runtime.UI.Panels.MainMenu.LoadingPanel>());
 
-            Assert.Contains("connect-talent", Application.LastOpenedURL);
+            Assert.Equal("https://accounts.example/deeplink_redirect_complete", Application.LastOpenedURL);
             Assert.True(Child<UnityEngine.UI.Button>(settings, "_talentLogOutButton").gameObject.activeSelf);
         }
 

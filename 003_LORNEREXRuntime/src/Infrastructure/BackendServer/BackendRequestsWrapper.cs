@@ -290,8 +290,8 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
         }
 
         /// <summary>
-        /// On success this returns the request's URL, not the response body. It returns
-        /// string.Empty, not null, on every failure.
+        /// On success this returns the response body, the login link. It returns string.Empty,
+        /// not null, on every failure.
         /// </summary>
         public async UniTask<string> GetTalentLogInLinkAsync(CancellationToken cancellationToken)
         {
@@ -312,7 +312,7 @@ namespace LORNEREX.Runtime.Infrastructure.BackendServer
                 return string.Empty;
             }
 
-            return request.url;
+            return request.downloadHandler.text;
         }
 
         public async UniTask<bool> RequestDisconnectFromTalent(CancellationToken cancellationToken)
