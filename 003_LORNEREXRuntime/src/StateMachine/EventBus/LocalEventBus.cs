@@ -55,15 +55,16 @@ namespace LORNEREX.Runtime.StateMachine.EventBus
         public void InvokeEvent(string eventName, string value = "")
         {
             // State subscribers run before transition subscribers. A subscriber that handles the
-            // event stops only the rest of its own type's list.
-            InvokeEventForSubscribeType(eventName, value, SubscriberType.State);
-            InvokeEventForSubscribeType(eventName, value, SubscriberType.Transition);
+            // event stops the rest of its own type's list, and a state that handles it stops the
+            // transitions.
+            if (!InvokeEventForSubscribeType(eventName, value, SubscriberType.State))
+                InvokeEventForSubscribeType(eventName, value, SubscriberType.Transition);
         }
         
-        private void InvokeEventForSubscribeType(string eventName, string value, SubscriberType type)
+        private bool InvokeEventForSubscribeType(string eventName, string value, SubscriberType type)
         {
             if (_events[(int)type].TryGetValue(eventName, out var subscribes) == false)
-                return;
+                return false;
             
             // Iterating over a copy lets a subscriber subscribe or unsubscribe from inside
             // Receive.
@@ -71,8 +72,9 @@ namespace LORNEREX.Runtime.StateMachine.EventBus
             foreach (var subscriber in list)
             {
                 if (subscriber.Receive(value))
-                    break;
+                    return true;
             }
+            return false;
         }
     }
 }
