@@ -1,5 +1,6 @@
 using System.Linq;
 using LORNEREX.Runtime.Gameplay.Logic.Characters.PlayerUnits;
+using LORNEREX.Runtime.Gameplay.Logic.TowerDefence.Battle;
 using LORNEREX.Runtime.Sounds;
 using LORNEREX.Runtime.UI.HUD;
 using UnityEngine;
@@ -75,6 +76,19 @@ namespace Game.Tests.Level
 
             Assert.True(RunUntil(() => charger.AllyCount > 0, 10));
             Assert.True(Time.time - started >= 1f);
+        }
+
+        [Fact]
+        public void The_generators_base_sensor_reads_the_bases_health_and_its_percentage()
+        {
+            PlayerUnit generator = Buy(PlayerUnitType.Generator);
+            var playerBase = Scene.Resolve<PlayerBase>();
+            playerBase.DealDamageToBase(3);
+
+            Assert.True(generator.Robot.TryGetLocalVariable("BaseCom.Integrity", out float health));
+            Assert.Equal(playerBase.BaseHealth, health);
+            Assert.True(generator.Robot.TryGetLocalVariable("BaseCom.IntegrityPercentage", out float percentage));
+            Assert.Equal(Mathf.Floor(100f * playerBase.BaseHealth / playerBase.MaxHealth), percentage);
         }
 
         [Fact]

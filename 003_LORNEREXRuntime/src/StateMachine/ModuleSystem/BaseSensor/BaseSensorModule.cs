@@ -44,10 +44,10 @@ namespace LORNEREX.Runtime.StateMachine.ModuleSystem.BaseSensor
 
             switch (key)
             {
-                case "BaseCom.IntegrityPercentage":
+                case "BaseCom.Integrity":
                     value = _playerBase.BaseHealth;
                     return true;
-                case "BaseCom.Integrity":
+                case "BaseCom.IntegrityPercentage":
                     // Floored percent of max health; 37 of 120 gives 30.83, reported as 30. The
                     // float cast keeps the division from truncating when both fields are integers.
                     value = Mathf.Floor((float)_playerBase.BaseHealth / _playerBase.MaxHealth * 100);
