@@ -12,28 +12,7 @@ namespace BRAMENEX.LogService
         /// Must stay declared before the level fields. Static initializers run in textual order,
         /// and each constructor adds its level to this list.
         /// </summary>
-        public static readonly List<LogLevel> LevelsTotal = new List<LogLevel>
-        {
-            Off, 
-            Test, 
-            Log5Debug, 
-            Emergency,
-            Fatal, 
-            Alert, 
-            Critical, 
-            Severe, 
-            Error, 
-            Warn, 
-            UserAction, 
-            GameplayInfo,
-            Event,
-            Initialization,
-            Subscribe,
-            Debug, 
-            Finer, 
-            Finest, 
-            All
-        };
+        public static readonly List<LogLevel> LevelsTotal = new List<LogLevel>();
 
         /// <summary>
         /// Source and Exception share int.MaxValue, above every other level.

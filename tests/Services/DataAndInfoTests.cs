@@ -161,6 +161,7 @@ namespace Game.Tests.Services
             Assert.Contains(_log, l => l.type == LogType.Log && l.message.Contains("[IconsProvider]") && l.message.Contains("plain"));
             Assert.Contains(_log, l => l.type == LogType.Warning && l.message.Contains("warned"));
             Assert.Contains(_log, l => l.type == LogType.Error && l.message.Contains("[AssetProvider]") && l.message.Contains("failed"));
+            Assert.All(LogLevel.LevelMap, level => Assert.NotNull(level.Render()));
         }
 
         [Fact]
