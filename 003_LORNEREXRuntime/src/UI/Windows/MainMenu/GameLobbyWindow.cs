@@ -433,7 +433,7 @@ namespace LORNEREX.Runtime.UI.Windows.MainMenu
                 currentItem++;
             }
 
-            for (int i = currentItem - 1; i < _dividers.Count; i++)
+            for (int i = Mathf.Max(currentItem - 1, 0); i < _dividers.Count; i++)
             {
                 _dividers[i].SetActive(false);
             }
